@@ -1,0 +1,7 @@
+using UnityEngine;
+
+/// <summary>
+/// Click-sound component for buttons.
+/// </summary>
+public class DCPlaySound : UIPlaySound {
+}

@@ -1,0 +1,3 @@
+public abstract class DungeonDataPostman : DCBase {
+    public abstract DungeonData getDungeonData();
+}

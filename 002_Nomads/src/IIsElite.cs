@@ -1,0 +1,4 @@
+public interface IIsElite
+{
+	bool isElite();
+}

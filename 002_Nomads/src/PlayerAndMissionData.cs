@@ -1,0 +1,8 @@
+/// <summary>
+/// Response pairing updated player data with mission data.
+/// </summary>
+public class PlayerAndMissionData
+{
+	public PlayerData player;
+	public PlayerMissionData missionData;
+}

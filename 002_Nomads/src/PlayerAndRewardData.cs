@@ -1,0 +1,8 @@
+/// <summary>
+/// Response pairing updated player data with a reward.
+/// </summary>
+public class PlayerAndRewardData
+{
+	public PlayerData player;
+	public RewardData reward;
+}

@@ -1,0 +1,10 @@
+using System.Collections.Generic;
+
+/// <summary>
+/// Updated player plus rewards keyed by string.
+/// </summary>
+public class ServerBattleRewardData
+{
+	public PlayerData player;
+	public Dictionary<string, RewardData> reward;
+}
