@@ -273,7 +273,7 @@ public class ActionOnPoint : ChessmanComponent, IChessmanAction
 		yield return gm.StartCoroutine(gm.deadFlow.runDeadFlow());
 		
 		// Only the user's own leader is reported to the hero.
-		if (_chessman.type == Chessman.ChessmanType.Leader && _chessman.camp == DCPlayer.Camp.User)
+		if (_chessman.type == Chessman.ChessmanType.Leader && _chessman.camp == DCPlayer.Camp.Hero)
 		{
 			gm.hero.didPlayedLeader(_chessman);
 		}

@@ -76,7 +76,7 @@ public class BuildCastles : ChessmanComponent, IDidEnterBattlefield
                 // A new castle is registered only after its summon animation has finished.
                 gm.bf.castleController.tryAddCastle(castle, _chessman.point);
             }
-            else if (castle.getStyle() == GamePlayCastle.Style.CastleNone)
+            else if (castle.getStyle() == GamePlayCastle.Style.None)
             {
                 yield return StartCoroutine(performAnimation(gm));
                 castle.release();

@@ -121,8 +121,8 @@ public class CastleController : DCBase {
                     _current.fromPoint = _gamePlayCastle.point;
 
                     // The sprite name picks the camp prefix (p for Hero, e for Dungeon) and 1 for
-                    // Standard or 3 for any other style.
-                    if(style == GamePlayCastle.Style.Standard)
+                    // Castle1 or 3 for any other style.
+                    if(style == GamePlayCastle.Style.Castle1)
                         _current.spriteStyle = "p1";
                     else
                         _current.spriteStyle = "p3";
@@ -134,7 +134,7 @@ public class CastleController : DCBase {
                     _current.hitHp = _gamePlayCastle.getDungeonKeepScore ();
                     _current.fromPoint = _gamePlayCastle.point;
 
-                    if(style == GamePlayCastle.Style.Standard)
+                    if(style == GamePlayCastle.Style.Castle1)
                         _current.spriteStyle = "e1";
                     else
                         _current.spriteStyle = "e3";

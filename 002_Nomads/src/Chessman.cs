@@ -1226,7 +1226,7 @@ public partial class Chessman : DCBase, IAddonSender, IChessmanLayout {
 	/// The component type is resolved from data.name by reflection. Innate components are never
 	/// activated here. Others are activated immediately only if the piece is already in battle.
 	/// </summary>
-	public ChessmanComponent addComponent(ChessmanComponentData data, IAddonSender sender) {
+	public ChessmanComponent addComponent(ChessmanComponentData data, IAddonSender sender = null) {
 		if (!_componentDictionary.ContainsKey(data.type) ||
 			_componentDictionary[data.type] == null) {
 			_componentDictionary.Add(data.type, new List<ChessmanComponent>());
@@ -1470,6 +1470,47 @@ public partial class Chessman : DCBase, IAddonSender, IChessmanLayout {
 
 	public void disabledLayout() {
 		layoutFsm.changeState("disabled");
+	}
+
+	/// <summary>
+	/// Same frame sizes and label places as DisplayChessman: 128 pixels by default, 64 and 88 in
+	/// lists and dialogs.
+	/// </summary>
+	public void resizeDefault() {
+		resize(128, 115, -39, -40, 43, -40, 30);
+	}
+
+	public void resize64() {
+		resize(64, 56, -20, -21, 22, -21, 15);
+	}
+
+	public void resize88() {
+		resize(88, 78, -27, -28, 30, -28, 20);
+	}
+
+	/// <summary>
+	/// The order label carries the text, as DisplayChessman's mask label does.
+	/// </summary>
+	public void setLabel(string label, Color color) {
+		orderLabel.text = label;
+		orderLabel.color = color;
+		orderLabel.enabled = true;
+	}
+
+	public void clearLabel() {
+		orderLabel.enabled = false;
+	}
+
+	/// <summary>
+	/// Border and mask follow the frame size; the sprite is smaller to sit inside the border.
+	/// </summary>
+	private void resize(int size, int spriteSize, int leftX, int leftY, int rightX, int rightY, int fontSize) {
+		sprite.width = sprite.height = spriteSize;
+		border.width = border.height = size;
+		maskSprite.width = maskSprite.height = size;
+		powerLabel.fontSize = hpLabel.fontSize = fontSize;
+		powerLabel.transform.localPosition = new Vector3(leftX, leftY);
+		hpLabel.transform.localPosition = new Vector3(rightX, rightY);
 	}
 	#endregion Layout Function
 

@@ -26,7 +26,11 @@ public class ChessmanComponent : DCBase, IAddon, IGPEventHandler
 		WillEnterGraveyard,
 		DidEnterGraveyard,
 		LeaveBattlefield,
-		Aura
+		Aura,
+		/// <summary>
+		/// Never activated in battle; Chessman skips it when it activates its components.
+		/// </summary>
+		Innate
 	}
 
 	/// <summary>

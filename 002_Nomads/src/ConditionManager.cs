@@ -81,7 +81,7 @@ public class ConditionManager : DCScriptBase {
 	/// Builds the condition by type name from the data, stores it, re-sorts and merges its
 	/// category, then calls onAdd; it is activated at once only when the chessman is in battle.
 	/// </summary>
-	public Condition addCondition(ConditionData data, IAddonSender sender) {
+	public Condition addCondition(ConditionData data, IAddonSender sender = null) {
 		Condition newCondition = ScriptableObject.CreateInstance(data.name) as Condition;
 		if (newCondition == null) {
 			Debug.LogError("[ConditionManager][addCondition] Cannot add condition with name: " + data.name);

@@ -329,7 +329,7 @@ public class DCDialogController : DCBase {
         return dialog;
     }
 
-    public DialogMedium showInviteFriendDialog(string playerId, List<ButtonInfo> buttonInfoList, int submitButtonIndex) {
+    public DialogMedium showInviteFriendDialog(string playerId, List<ButtonInfo> buttonInfoList, int submitButtonIndex = 0) {
         float delay = 0;
         var proxy = getNextProxyReady(true, out delay);
         var dialog = proxy.inviteFriendLayout(playerId, buttonInfoList, submitButtonIndex);

@@ -45,6 +45,13 @@ public static class DCExtension
 		}
 	}
 	
+	/// <summary>
+	/// Places obj at the parent's origin.
+	/// </summary>
+	public static void placeIn(this GameObject obj, Transform parent) {
+		placeIn(obj, parent, Vector3.zero);
+	}
+
 	public static void placeIn(this GameObject obj,Transform parent, Vector3 localPosition) {
 		// The local scale is reset after parenting, since changing the parent keeps the world
 		// scale.

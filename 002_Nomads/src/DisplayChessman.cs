@@ -84,7 +84,7 @@ public class DisplayChessman : DCBase, IChessmanLayout {
 	/// A null chessmanData is stored and the visuals are left as they were. handLayout would then
 	/// fail, because it reads _chessmanData.type.
 	/// </summary>
-	public void useData(ChessmanData chessmanData, BoxData.ChessData chessData) {
+	public void useData(ChessmanData chessmanData, BoxData.ChessData chessData = null) {
         _chessmanData = chessmanData;
 		_chessData = chessData;
 

@@ -11,6 +11,12 @@ using Nomads;
 /// </summary>
 public class GamePlayTestScript : DCBase {
 
+    /// <summary>
+    /// Holds nothing; some tests import it as an alias.
+    /// </summary>
+    public class TestCase {
+    }
+
     public GamePlayManager gm;
     private string lastState;
     private string currentCaseGroup;
@@ -99,7 +105,15 @@ public class GamePlayTestScript : DCBase {
         }
     }
 
-    public void resetBattlefield(DungeonChessmanStartData[] data) {
+    /// <summary>
+    /// Lets a caller name the type, as in test&lt;Chessman&gt;(c, null, msg). Reference types only,
+    /// so values such as int and float keep the strict comparison above.
+    /// </summary>
+    public void test<T>(T except, T result, string errorMessage) where T : class {
+        test((object)except, (object)result, errorMessage);
+    }
+
+    public void resetBattlefield(DungeonChessmanStartData[] data = null) {
 
         // The graveyards and the outside area are emptied as well, so units from an earlier case
         // cannot be reached by the next one.
@@ -154,14 +168,10 @@ public class GamePlayTestScript : DCBase {
         }
     }
 
-    public void resetHeroHand(List<ChessmanData> handData) {
-        resetHeroHand(handData, null);
-    }
-
-    public void resetHeroHand(List<ChessmanData> handData, List<ChessmanData> leaderData) {
+    public void resetHeroHand(List<ChessmanData> chessmen = null, List<ChessmanData> leaders = null) {
         for(int i = 0; i < gm.hero.hand.Count; i++) {
             // Slots are nulled but kept, so the hand list keeps its length. init then refills it
-            // from handData.
+            // from chessmen.
             if(gm.hero.hand[i] != null) {
                 Destroy(gm.hero.hand[i].gameObject);
                 gm.hero.hand[i] = null;
@@ -175,11 +185,11 @@ public class GamePlayTestScript : DCBase {
             }
         }
         // Both camps restart at 200 hp, matching resetAll.
-        gm.hero.init(gm, gm.hero.camp, leaderData, handData, 200f);
+        gm.hero.init(gm, gm.hero.camp, leaders, chessmen, 200f);
         gm.hero.activateLeader();
     }
 
-    public void resetDungeonHand(List<ChessmanData> handData, List<ChessmanData> leaderData) {
+    public void resetDungeonHand(List<ChessmanData> chessmen = null, List<ChessmanData> leaders = null) {
         for(int i = 0; i < gm.dungeon.hand.Count; i++) {
             if(gm.dungeon.hand[i] != null) {
                 Destroy(gm.dungeon.hand[i].gameObject);
@@ -196,7 +206,7 @@ public class GamePlayTestScript : DCBase {
             }
             gm.dungeon.leader.Clear();
         }
-        gm.dungeon.init(gm, gm.dungeon.camp, leaderData, handData, 200f);
+        gm.dungeon.init(gm, gm.dungeon.camp, leaders, chessmen, 200f);
         gm.dungeon.activateLeader();
     }
 

@@ -352,7 +352,7 @@ public class GamePlayUIController : DCBase
 	/// units takes 1.0s.
 	/// </summary>
 	public float handChessmanPlayDuration(float distance, DCPlayer.Camp camp) {
-		if(camp == DCPlayer.Camp.Player) { // hand
+		if(camp == DCPlayer.Camp.Hero) { // hand
 			return Mathf.Clamp(distance / 600, 0.7f, 1.4f);
 		}
 		else {
@@ -450,7 +450,7 @@ public class GamePlayUIController : DCBase
 		var gm = GamePlayManager.instance;
 
 		var endPosition = gm.bf.pointToLocalPosition(point, 0);
-		if(castle.getStyle() != GamePlayCastle.CastleStyle.Normal) {
+		if(castle.getStyle() != GamePlayCastle.Style.None) {
 			castle.movingDepth();
 			var tSet = fallObject(castle.gameObject, endPosition);
 			var done = false;
@@ -486,7 +486,7 @@ public class GamePlayUIController : DCBase
 		// The player bar's fill edge is measured from its right end: x = centre + w/2 - w*value.
 		// With w=200 and value 0.75, the edge is 50 left of centre. The enemy bar below mirrors
 		// this from its left end.
-		if(data.targetCamp == Chessman.Camp.Player) {
+		if(data.targetCamp == DCPlayer.Camp.Hero) {
 			var bar = gm.hero.hpBar;
 			var x = bar.transform.localPosition.x + width/2 - width * bar.value;
 			toPosition = new Vector3(x, bar.transform.localPosition.y);

@@ -71,7 +71,7 @@ public class HealingTent : ChessmanComponent, IBattleStart
 			{
 				GamePlayCastle castle = null;
 				// A castle of neutral style counts the same as no castle.
-				if (gm.bf.castleController.tryGetCastle(_chessman.point, out castle) && castle.getStyle() != GamePlayCastle.Style.Neutral)
+				if (gm.bf.castleController.tryGetCastle(_chessman.point, out castle) && castle.getStyle() != GamePlayCastle.Style.None)
 				{
 					yield return StartCoroutine(this.heal(gm, nearAllyList, this.amountWithCastle));
 				}

@@ -341,7 +341,7 @@ public class LobbyManager : DCBase {
         StartCoroutine(_changePageFlow(param0));
     }
 
-    public float showTitleBar(string titleText, LobbyTitleBar.Size size, EventDelegate.Callback callback) {
+    public float showTitleBar(string titleText, LobbyTitleBar.Size size, EventDelegate.Callback callback = null) {
         return topFrame.titleBar.show(titleText, size, callback);
     }
 

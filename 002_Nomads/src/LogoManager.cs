@@ -162,7 +162,7 @@ public class LogoManager : DCBase {
 
     // The callback-free requestToken fills tokenResult["response"] before the yield returns;
     // NoAccount falls through to creating an account instead of showing an error.
-    if (tokenResponse.errorCode == ServerConnection.ErrorCode.NONE) {
+    if (tokenResponse.errorCode == ServerConnection.ErrorCode.OK) {
       startGetPlayerData();
     } else if (tokenResponse.errorCode == ServerConnection.ErrorCode.NoAccount) {
       createAccountWithDefaultName();

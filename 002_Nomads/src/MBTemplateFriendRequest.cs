@@ -116,18 +116,18 @@ public class MBTemplateFriendRequest : IMessageButtonTemplate {
 		var buttons = new List<ButtonInfo> ();
 		// Target full and already friends both change the inbox, so the cache is refreshed; a full
 		// own request list does not.
-		if (ServerConnection.MatchErrorCode (ServerConnection.ErrorCode.TargetFull, code)) {
+		if (ServerConnection.MatchErrorCode ((int)RelationshipPostman.ErrorCode.ConfirmTargetFriendFull, code)) {
 			MessagePostman.instance.forceRefreshMessageData ();
 			okay.buttonText = l10n.Get ("dialog_btn_ok");
 			okay.callback = ((PageMessages)lm.getCurrentPage ()).updateMessageBox;
 			buttons.Add (okay);
 			lm.dialogController.showConnectionMessage (l10n.Get ("dialog_msg_accept_but_target_full"), buttons);
-		} else if (ServerConnection.MatchErrorCode (ServerConnection.ErrorCode.AlreadyIsFriend, code)) {
+		} else if (ServerConnection.MatchErrorCode ((int)RelationshipPostman.ErrorCode.ConfirmAlreadyFriend, code)) {
 			MessagePostman.instance.forceRefreshMessageData ();
 			// No dialog here: the list is simply reloaded, which also replaces the connecting
 			// dialog.
 			messagePage.updateMessageBox ();
-		} else if (ServerConnection.MatchErrorCode (ServerConnection.ErrorCode.FriendShipRequestFull, code)) {
+		} else if (ServerConnection.MatchErrorCode ((int)RelationshipPostman.ErrorCode.ConfirmPlayerFriendFull, code)) {
 			okay.buttonText = l10n.Get ("dialog_btn_ok");
 			okay.callback = lm.dialogController.hideConnectionDialog;
 			buttons.Add (okay);

@@ -116,6 +116,13 @@ public class PagePoke : LobbyPage {
 		StartCoroutine(_changeLayout(false));
 	}
 
+	/// <summary>
+	/// Lays out the board of the current poke, as kept by PokePostman.
+	/// </summary>
+	public void pokeLayout() {
+		pokeLayout(PokePostman.instance.getPokeGameData(pokeName));
+	}
+
 	public void pokeLayout(PokeGameData pokeGamedata) {
 		string chestAtlasPath = string.Format("Atlas/Poke/{0}/poke atlas", backgroundAtlasNumber);
 		pokeBackground.atlas = ResourceLoader.instance.getAtlas(chestAtlasPath);

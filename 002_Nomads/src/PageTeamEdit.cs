@@ -290,7 +290,7 @@ public class PageTeamEdit : LobbyPage {
         // tapped in the member box, or the other way round, plays the alert sound.
         if (chessmanData.type == Chessman.ChessmanType.Leader && isLeaderBox) {
             selectLeader(target, chessmanData);
-        } else if (chessmanData.type == Chessman.ChessmanType.Member && isLeaderBox == false) {
+        } else if (chessmanData.type == Chessman.ChessmanType.Unit && isLeaderBox == false) {
             int index = getMemberIndex(target);
             if (index >= 0) {
                 removeMember(target);

@@ -52,14 +52,14 @@ public class Plunder : ChessmanComponent, IDidEnterBattlefield {
 		
 		if (chestDataList!=null){
 			// 如果是勇者寶箱，先集體移動到小偷位置
-			if (robber.camp==Chessman.CampType.PlayerA){
+			if (robber.camp==DCPlayer.Camp.Hero){
 				for (int i=0; i<chestDataList.Count; ++i){
 					yield return gm.StartCoroutine(gm.bf.chestController.moveChestToChessman(robber, chestDataList[i], 0.25f));
 				}
 			}
 			// 主要步驟
 			for (int i=0; i<chestDataList.Count; ++i){
-				if (robber.camp==Chessman.CampType.PlayerA){
+				if (robber.camp==DCPlayer.Camp.Hero){
 					yield return gm.StartCoroutine(gm.bf.chestController.heroGetFlow(chestDataList[i], 0.25f));
 				}else{
 					// Other camps move and collect each chest in turn, so each chest flies only

@@ -186,7 +186,7 @@ public class SacrificeActionOnBattlefield : ActionOnBattlefield, ISacrificeActio
 
 		yield return gm.StartCoroutine(gm.deadFlow.runDeadFlow());
 		
-		if (_chessman.type == Chessman.ChessmanType.Leader && _chessman.camp == DCPlayer.Camp.User)
+		if (_chessman.type == Chessman.ChessmanType.Leader && _chessman.camp == DCPlayer.Camp.Hero)
 		{
 			gm.hero.didPlayedLeader(_chessman);
 		}

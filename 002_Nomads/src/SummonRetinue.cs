@@ -131,7 +131,7 @@ public class SummonRetinue : ChessmanComponent, IDidEnterBattlefield {
         if (range == Range.All) {
             validPoints = gm.bf.unitController.getEmptyPoints();
         } else if (range == Range.Near) {
-            GamePlayBattlefield bf = gm.bf;
+            Battlefield bf = gm.bf;
             UnitController controller = bf.unitController;
             for (int y = -1; y < 2; y++) {
                 for (int x = -1; x < 2; x++) {

@@ -200,7 +200,7 @@ public class TestShackle : GamePlayTestScript
 		Chessman c2 = gm.bf.unitController.getChessman(points[1]);
 		// Index 0 is the only IBattleStart component, because getChessmanData adds Shackle as the
 		// single BattleStart entry.
-		Shackle shackle = c1.getComponents<ChessmanComponent.IBattleStart>()[0] as Shackle;
+		Shackle shackle = c1.getComponents<IBattleStart>()[0] as Shackle;
 
 		System.Collections.Hashtable startParam = gm.eventCenter.defaultData(ChessmanComponent.Type.BattleStart);
 		GPEvent fakeEvent = new GPEvent(ChessmanComponent.Type.BattleStart, gm, startParam);
@@ -240,7 +240,7 @@ public class TestShackle : GamePlayTestScript
 
 		Chessman c1 = gm.bf.unitController.getChessman(points[0]);
 		Chessman c2 = gm.bf.unitController.getChessman(points[1]);
-		Shackle shackle = c1.getComponents<ChessmanComponent.IBattleStart>()[0] as Shackle;
+		Shackle shackle = c1.getComponents<IBattleStart>()[0] as Shackle;
 		
 		System.Collections.Hashtable startParam = gm.eventCenter.defaultData(ChessmanComponent.Type.BattleStart);
 		GPEvent fakeEvent = new GPEvent(ChessmanComponent.Type.BattleStart, gm, startParam);

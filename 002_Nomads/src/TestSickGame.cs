@@ -297,7 +297,7 @@ public class TestSickGame : GamePlayTestScript {
 		ConditionData con1 = new ConditionData();
 		con1.name = "Stealth";
 		
-		if(state == SickGame.SickState.Sick)
+		if(state == SickGame.SickState.Excited)
 		{
 			test(chessman.order == 0, true, "Order should be 0");
 			test(chessman.cm.findCondition(con0) != null, true, "Should find a first attack condition");

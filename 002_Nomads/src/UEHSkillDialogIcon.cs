@@ -12,7 +12,7 @@ public class UEHSkillDialogIcon : DCScriptBase, IUIEventHandler {
 		GamePlayManager gm = GamePlayManager.instance;
 		
 		// Only active skills start a step; any other skill type just plays the alert sound.
-		if (_skillType == SkillIcon.SkillType.Active) {
+		if (_skillType == SkillIcon.SkillType.Proactive) {
 			// _step is set only on press-down in onPress, and willRemove here leaves it set.
 			_step.init(_action);
 			

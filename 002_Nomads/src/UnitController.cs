@@ -263,7 +263,7 @@ public class UnitController : DCBase
     /// <summary>
     /// 등록된 모든 Chessman 을 리턴합니다.
     /// </summary>
-    public List<Chessman> getChessmanList(CapabilityFilterLevel filterLevel)
+    public List<Chessman> getChessmanList(CapabilityFilterLevel filterLevel = CapabilityFilterLevel.All)
     {
         List<Chessman> result = new List<Chessman>(_unitDictionary.Values);
 
@@ -286,7 +286,7 @@ public class UnitController : DCBase
         return result;
     }
 
-    public List<Chessman> getChessmanList(DCPlayer.Camp camp, CapabilityFilterLevel filterLevel)
+    public List<Chessman> getChessmanList(DCPlayer.Camp camp, CapabilityFilterLevel filterLevel = CapabilityFilterLevel.All)
     {
         List<Chessman> result = getChessmanList(filterLevel);
 
@@ -385,7 +385,7 @@ public class UnitController : DCBase
     /// <summary>
     /// unit that is not null 을 가지고 있는 point 리스트를 리턴
     /// </summary>
-    public List<Vector3> getNonEmptyPoints(CapabilityFilterLevel filterLevel)
+    public List<Vector3> getNonEmptyPoints(CapabilityFilterLevel filterLevel = CapabilityFilterLevel.All)
     {
         List<Vector3> ptList = new List<Vector3>(_unitDictionary.Count);
 

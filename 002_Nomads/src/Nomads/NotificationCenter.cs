@@ -62,7 +62,7 @@ namespace Nomads
 
 		
 
-		public void postNotification(string notification, object sender, Dictionary<string, object> moreInfo)
+		public void postNotification(string notification, object sender = null, Dictionary<string, object> moreInfo = null)
 		{
 			if (subscriptionInfo.ContainsKey(notification))
 			{

@@ -1,0 +1,5 @@
+/// <summary>
+/// Marks a condition of the Poison category (Condition.Category.Poison).
+/// </summary>
+public interface IPoison {
+}

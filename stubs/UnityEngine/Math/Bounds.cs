@@ -1,0 +1,74 @@
+// Part of the Unity engine stand-in: UnityEngine.Bounds, an axis-aligned 3D box (center and size).
+using System;
+
+namespace UnityEngine
+{
+    public struct Bounds : IEquatable<Bounds>
+    {
+        private Vector3 _center;
+        private Vector3 _extents;
+
+        public Bounds(Vector3 center, Vector3 size)
+        {
+            _center = center;
+            _extents = size * 0.5f;
+        }
+
+        public Vector3 center { get { return _center; } set { _center = value; } }
+        public Vector3 size { get { return _extents * 2f; } set { _extents = value * 0.5f; } }
+        public Vector3 extents { get { return _extents; } set { _extents = value; } }
+        public Vector3 min { get { return _center - _extents; } set { SetMinMax(value, max); } }
+        public Vector3 max { get { return _center + _extents; } set { SetMinMax(min, value); } }
+
+        public void SetMinMax(Vector3 min, Vector3 max)
+        {
+            _extents = (max - min) * 0.5f;
+            _center = min + _extents;
+        }
+
+        // Grows the box so that it holds point.
+        public void Encapsulate(Vector3 point)
+        {
+            SetMinMax(Vector3.Min(min, point), Vector3.Max(max, point));
+        }
+
+        // Inside or on the surface.
+        public bool Contains(Vector3 point)
+        {
+            Vector3 lo = min, hi = max;
+            return point.x >= lo.x && point.x <= hi.x
+                && point.y >= lo.y && point.y <= hi.y
+                && point.z >= lo.z && point.z <= hi.z;
+        }
+
+        public static bool operator ==(Bounds lhs, Bounds rhs)
+        {
+            return lhs._center == rhs._center && lhs._extents == rhs._extents;
+        }
+
+        public static bool operator !=(Bounds lhs, Bounds rhs)
+        {
+            return !(lhs == rhs);
+        }
+
+        public bool Equals(Bounds other)
+        {
+            return _center.Equals(other._center) && _extents.Equals(other._extents);
+        }
+
+        public override bool Equals(object other)
+        {
+            return other is Bounds b && Equals(b);
+        }
+
+        public override int GetHashCode()
+        {
+            return HashCode.Combine(_center, _extents);
+        }
+
+        public override string ToString()
+        {
+            return "Center: " + _center + ", Extents: " + _extents;
+        }
+    }
+}

@@ -1,0 +1,107 @@
+// Part of the Unity engine stand-in: UnityEngine.Random, the engine's random numbers.
+// One System.Random behind it; unseeded unless InitState (or seed) sets a seed, so runs can repeat.
+using System;
+
+namespace UnityEngine
+{
+    public static class Random
+    {
+        private static System.Random generator = new System.Random();
+        private static int currentSeed;
+
+        public static void InitState(int seed)
+        {
+            currentSeed = seed;
+            generator = new System.Random(seed);
+        }
+
+        // The seed last set (0 until one is set). Setting it restarts the sequence.
+        public static int seed
+        {
+            get { return currentSeed; }
+            set { InitState(value); }
+        }
+
+        // min <= result < max; min when max <= min.
+        public static int Range(int min, int max)
+        {
+            if (max <= min)
+                return min;
+            return generator.Next(min, max);
+        }
+
+        // min <= result <= max.
+        public static float Range(float min, float max)
+        {
+            return min + (max - min) * value;
+        }
+
+        // 0..1, both ends included.
+        public static float value
+        {
+            get
+            {
+                const int steps = 1 << 24;
+                return generator.Next(0, steps + 1) / (float)steps;
+            }
+        }
+
+        // A random point inside (or on) the sphere of radius 1.
+        public static Vector3 insideUnitSphere
+        {
+            get
+            {
+                while (true)
+                {
+                    Vector3 p = new Vector3(Range(-1f, 1f), Range(-1f, 1f), Range(-1f, 1f));
+                    if (p.sqrMagnitude <= 1f)
+                        return p;
+                }
+            }
+        }
+
+        // A random point inside (or on) the circle of radius 1.
+        public static Vector2 insideUnitCircle
+        {
+            get
+            {
+                while (true)
+                {
+                    Vector2 p = new Vector2(Range(-1f, 1f), Range(-1f, 1f));
+                    if (p.sqrMagnitude <= 1f)
+                        return p;
+                }
+            }
+        }
+
+        // A random point on the surface of the sphere of radius 1.
+        public static Vector3 onUnitSphere
+        {
+            get
+            {
+                while (true)
+                {
+                    Vector3 p = insideUnitSphere;
+                    float sq = p.sqrMagnitude;
+                    if (sq > 1e-6f)
+                        return p / (float)Math.Sqrt(sq);
+                }
+            }
+        }
+
+        // A uniformly random rotation.
+        public static Quaternion rotation
+        {
+            get
+            {
+                float u1 = value, u2 = value * 2f * Mathf.PI, u3 = value * 2f * Mathf.PI;
+                float a = (float)Math.Sqrt(1f - u1), b = (float)Math.Sqrt(u1);
+                return new Quaternion(
+                    a * (float)Math.Sin(u2),
+                    a * (float)Math.Cos(u2),
+                    b * (float)Math.Sin(u3),
+                    b * (float)Math.Cos(u3));
+            }
+        }
+    }
+}
