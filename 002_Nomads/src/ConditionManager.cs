@@ -272,11 +272,14 @@ public class ConditionManager : DCScriptBase {
 	private void mergeConditions(Condition.Category category) {
 		if (_dictionary.ContainsKey(category) && _dictionary[category] != null) {
 			List<Condition> list = _dictionary[category];
+			List<Condition> added = new List<Condition>(list);
 			// Sorts ascending by weight, so lookups that read the last entry get the heaviest
-			// condition and those reading index 0 get the lightest.
+			// condition and those reading index 0 get the lightest. Equal weights put the later
+			// added condition first, so a merge by the first one keeps the newest.
 			list.Sort((x, y) => {
 				int xWeight = x.getWeight();
 				int yWeight = y.getWeight();
+				if (xWeight == yWeight) return added.IndexOf(y).CompareTo(added.IndexOf(x));
 				return xWeight.CompareTo(yWeight);
 			});
 			list = _mergeSameWeight(list);

@@ -139,6 +139,7 @@ public class DCPlayer : DCBase
             _chessmanStack[i] = _chessmanStack[r];
             _chessmanStack[r] = temp;
         }
+        Nomads.NotificationCenter.DefaultCenter().postNotification("player shuffle", this, null);
     }
 
     /// <summary>

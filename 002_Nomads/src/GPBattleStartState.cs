@@ -21,6 +21,7 @@ public class GPBattleStartState : FSMState<GamePlayManager> {
     shouldExit = false;
     gm = owner;
 
+    NotificationCenter.DefaultCenter().postNotification( "battleStart", gm, null );
     gm.holdUI();
 
     // The flow runs as a coroutine on the manager; this state only polls isFinished in update.
@@ -50,6 +51,8 @@ public class GPBattleStartState : FSMState<GamePlayManager> {
 
     if( !shouldExit ) {
       yield return gm.StartCoroutine( coBattleStart() );
+      // Battle-start events are done and no unit has acted yet.
+      NotificationCenter.DefaultCenter().postNotification( "endOfBattleStart", gm, null );
     }
     if( !shouldExit ) {
       yield return gm.StartCoroutine( coRunEachUnit() );

@@ -17,6 +17,7 @@ public class GPDungeonStartState : FSMState<GamePlayManager> {
     shouldExit  = false;
     gm          = owner;
 
+    NotificationCenter.DefaultCenter().postNotification( "dungeonStart", gm, null );
     gm.holdUI();
 
     gm.StartCoroutine( coFlow() );

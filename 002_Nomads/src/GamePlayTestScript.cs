@@ -106,10 +106,10 @@ public class GamePlayTestScript : DCBase {
     }
 
     /// <summary>
-    /// Lets a caller name the type, as in test&lt;Chessman&gt;(c, null, msg). Reference types only,
-    /// so values such as int and float keep the strict comparison above.
+    /// Both values are taken as one type T, as in test&lt;Chessman&gt;(c, null, msg); a float and
+    /// an int literal, as in test(unit.power, 10, msg), are both compared as floats.
     /// </summary>
-    public void test<T>(T except, T result, string errorMessage) where T : class {
+    public void test<T>(T except, T result, string errorMessage) {
         test((object)except, (object)result, errorMessage);
     }
 

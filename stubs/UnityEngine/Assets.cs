@@ -258,6 +258,22 @@ namespace UnityEngine.UI
 
 namespace UnityEngine.SceneManagement
 {
-	/// <summary>The game imports this namespace but uses none of its types.</summary>
-	internal static class SceneManagementNamespace { }
+	/// <summary>The loaded scene; the player lists its root objects (those kept across loads too).</summary>
+	public struct Scene
+	{
+		public string name {
+			get { return Application.loadedLevelName; }
+		}
+
+		public GameObject[] GetRootGameObjects() {
+			return World.Roots().ToArray();
+		}
+	}
+
+	public static class SceneManager
+	{
+		public static Scene GetActiveScene() {
+			return new Scene();
+		}
+	}
 }

@@ -71,7 +71,7 @@ namespace UnityEngine
 	{
 		static readonly Dictionary<string, Type> s_Cache = new Dictionary<string, Type>();
 
-		/// <summary>A class by its simple or full name, searched in every loaded assembly.</summary>
+		/// <summary>A class by its full name (the game's are in no namespace) or an engine class by its name.</summary>
 		internal static Type Find(string name) {
 			if (string.IsNullOrEmpty(name)) return null;
 			Type found;
@@ -81,6 +81,7 @@ namespace UnityEngine
 				found = a.GetType(name, false);
 				if (found != null) break;
 			}
+			if (found == null) found = typeof(Object).Assembly.GetType("UnityEngine." + name, false);
 			if (found != null) s_Cache[name] = found;
 			return found;
 		}

@@ -22,6 +22,7 @@ namespace UnityEngine
 		readonly List<GameObject> m_Roots = new List<GameObject>();
 		readonly Dictionary<object, int> m_Depth = new Dictionary<object, int>(ReferenceEqualityComparer.Instance);
 		readonly List<Component> m_Shared = new List<Component>();
+		readonly HashSet<KeyValuePair<object, string>> m_Given = new HashSet<KeyValuePair<object, string>>(new GivenComparer());
 
 		public SceneBuilder() : this(false) { }
 
@@ -53,14 +54,33 @@ namespace UnityEngine
 			return go;
 		}
 
-		/// <summary>Sets a field or property of a component or object, as a scene's inspector would.</summary>
+		/// <summary>
+		/// Sets a field or property of a component or object, as a scene's inspector would; a field
+		/// given this way, null included, is left as it is by the wiring.
+		/// </summary>
 		public void Set(object target, string member, object value) {
 			Type type = target.GetType();
+			m_Given.Add(Key(target, member));
 			FieldInfo f = FindField(type, member);
 			if (f != null) { f.SetValue(target, Convert(value, f.FieldType)); return; }
 			PropertyInfo p = type.GetProperty(member, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
 			if (p == null) throw new ArgumentException(type.Name + " has no member " + member);
 			p.SetValue(target, Convert(value, p.PropertyType));
+		}
+
+		static KeyValuePair<object, string> Key(object target, string member) {
+			return new KeyValuePair<object, string>(target, member);
+		}
+
+		sealed class GivenComparer : IEqualityComparer<KeyValuePair<object, string>>
+		{
+			public bool Equals(KeyValuePair<object, string> a, KeyValuePair<object, string> b) {
+				return ReferenceEquals(a.Key, b.Key) && a.Value == b.Value;
+			}
+
+			public int GetHashCode(KeyValuePair<object, string> k) {
+				return System.Runtime.CompilerServices.RuntimeHelpers.GetHashCode(k.Key) ^ k.Value.GetHashCode();
+			}
 		}
 
 		static FieldInfo FindField(Type type, string name) {
@@ -77,6 +97,16 @@ namespace UnityEngine
 			if (value is GameObject && typeof(Component).IsAssignableFrom(type)) return ((GameObject)value).GetComponent(type);
 			if (value is Component && type == typeof(GameObject)) return ((Component)value).gameObject;
 			return System.Convert.ChangeType(value, type, System.Globalization.CultureInfo.InvariantCulture);
+		}
+
+		/// <summary>The first component of that type on the objects built so far.</summary>
+		public Component Find(Type type) {
+			foreach (GameObject root in m_Roots)
+				foreach (GameObject go in World.Tree(root)) {
+					Component c = go.GetComponent(type);
+					if (c != null) return c;
+				}
+			return null;
 		}
 
 		/// <summary>Wires the null fields, then activates the roots (a prefab stays an inactive asset).</summary>
@@ -109,6 +139,7 @@ namespace UnityEngine
 				foreach (FieldInfo f in t.GetFields(Flags)) {
 					if (f.IsLiteral || f.IsInitOnly || f.IsDefined(typeof(NonSerializedAttribute), false)) continue;
 					if (!(f.IsPublic || (!standIn && f.IsDefined(typeof(SerializeField), false)))) continue;
+					if (m_Given.Contains(Key(owner, f.Name))) continue;
 					object value = f.GetValue(owner);
 					object wired = WireValue(value, f.FieldType, prefix + f.Name, ownerObject, depth, queue, owner);
 					if (!ReferenceEquals(wired, value)) f.SetValue(owner, wired);
@@ -182,10 +213,11 @@ namespace UnityEngine
 
 		/// <summary>
 		/// Builds a prefab from its description (a "*.prefab.json" file under Resources): an object
-		/// {"name", "components": [type names], "set": {"Type.member": value}, "children": [objects]}.
-		/// A value is a number, text or true/false; {"length": n} for an array of n elements wired by
-		/// the rule; "@path" for the object at that path below the prefab's root; "res:path" for a
-		/// Resources asset.
+		/// {"name", "components": [type names], "animations": [clip names of its Animation],
+		/// "set": {"Type.member": value}, "children": [objects]}. A value is a number, text or
+		/// true/false; {"length": n} for an array of n elements wired by the rule; "@path" for the
+		/// object at that path below the prefab's root ("@" for the root); "res:path" for a Resources
+		/// asset.
 		/// </summary>
 		internal static GameObject BuildPrefab(string json) {
 			SceneBuilder builder = new SceneBuilder(true);
@@ -213,6 +245,12 @@ namespace UnityEngine
 		}
 
 		void AddChildren(GameObject go, JsonElement node, List<KeyValuePair<GameObject, JsonElement>> sets) {
+			JsonElement clips;
+			if (node.TryGetProperty("animations", out clips)) {
+				Animation animation = go.GetComponent<Animation>() ?? go.AddComponent<Animation>();
+				foreach (JsonElement clip in clips.EnumerateArray())
+					animation.AddClip(new AnimationClip { name = clip.GetString() }, clip.GetString());
+			}
 			JsonElement set;
 			if (node.TryGetProperty("set", out set)) sets.Add(new KeyValuePair<GameObject, JsonElement>(go, set));
 			JsonElement children;
@@ -243,7 +281,7 @@ namespace UnityEngine
 			case JsonValueKind.String:
 				string s = v.GetString();
 				if (s.StartsWith("@")) {
-					Transform t = root.transform.Find(s.Substring(1));
+					Transform t = s == "@" ? root.transform : root.transform.Find(s.Substring(1));
 					if (t == null) throw new ArgumentException("No object " + s + " in prefab " + root.name);
 					return t.gameObject;
 				}
