@@ -1,0 +1,100 @@
+// The player's commands: show the screen, tap an object, type into an input, wait.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Text;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+static class Commands
+{
+	internal static void Run(string line) {
+		int space = line.IndexOf(' ');
+		string verb = space < 0 ? line : line.Substring(0, space);
+		string rest = space < 0 ? "" : line.Substring(space + 1).Trim();
+		switch (verb) {
+		case "show":
+			foreach (GameObject root in SceneManager.GetActiveScene().GetRootGameObjects())
+				foreach (string shown in Show(root, 0)) Console.WriteLine(shown);
+			break;
+		case "tap":
+			GameObject target = Find(rest);
+			if (target == null) Console.WriteLine("no object \"" + rest + "\"");
+			else if (!UICamera.Tap(target)) Console.WriteLine("\"" + rest + "\" cannot be tapped");
+			break;
+		case "type":
+			Type(rest);
+			break;
+		case "wait":
+			float seconds;
+			if (float.TryParse(rest, NumberStyles.Float, CultureInfo.InvariantCulture, out seconds)) EngineLoop.Run(seconds);
+			else Console.WriteLine("wait <seconds>");
+			break;
+		default:
+			Console.WriteLine("commands: show, tap <name or path>, type <name or path> <text>, wait <seconds>, quit");
+			break;
+		}
+	}
+
+	static bool Tappable(GameObject go) {
+		Collider c = go.GetComponent<Collider>();
+		return go.activeInHierarchy && c != null && c.enabled;
+	}
+
+	/// <summary>
+	/// The active objects under go, indented; an object is listed when it or something below it
+	/// shows a text or can be tapped.
+	/// </summary>
+	static List<string> Show(GameObject go, int depth) {
+		List<string> lines = new List<string>();
+		if (!go.activeInHierarchy) return lines;
+		List<string> below = new List<string>();
+		for (int i = 0; i < go.transform.childCount; i++)
+			below.AddRange(Show(go.transform.GetChild(i).gameObject, depth + 1));
+		UILabel label = go.GetComponent<UILabel>();
+		string text = label != null && label.enabled && !string.IsNullOrEmpty(label.text) ? label.text : null;
+		bool tap = Tappable(go);
+		if (text == null && !tap && below.Count == 0) return lines;
+		StringBuilder sb = new StringBuilder(new string(' ', depth * 2)).Append(go.name);
+		if (text != null) sb.Append(" \"").Append(text.Replace("\n", "\\n")).Append('"');
+		if (tap) sb.Append(" [tap]");
+		lines.Add(sb.ToString());
+		lines.AddRange(below);
+		return lines;
+	}
+
+	/// <summary>An active object by a path of names from a root, or by its name (tappable ones first).</summary>
+	static GameObject Find(string nameOrPath) {
+		GameObject[] roots = SceneManager.GetActiveScene().GetRootGameObjects();
+		if (nameOrPath.Contains("/")) {
+			string[] parts = nameOrPath.Split(new[] { '/' }, 2);
+			foreach (GameObject root in roots) {
+				if (root.name != parts[0] || !root.activeInHierarchy) continue;
+				Transform t = root.transform.Find(parts[1]);
+				if (t != null && t.gameObject.activeInHierarchy) return t.gameObject;
+			}
+			return null;
+		}
+		GameObject found = null;
+		foreach (GameObject root in roots)
+			foreach (Transform t in root.GetComponentsInChildren<Transform>()) {
+				if (t.name != nameOrPath) continue;
+				if (Tappable(t.gameObject)) return t.gameObject;
+				if (found == null) found = t.gameObject;
+			}
+		return found;
+	}
+
+	/// <summary>"type &lt;name or path&gt; &lt;text&gt;": the longest leading words naming an input field.</summary>
+	static void Type(string rest) {
+		string[] words = rest.Split(' ');
+		for (int n = words.Length - 1; n >= 1; n--) {
+			GameObject go = Find(string.Join(" ", words, 0, n));
+			UIInput input = go == null ? null : go.GetComponent<UIInput>();
+			if (input == null) continue;
+			input.value = string.Join(" ", words, n, words.Length - n);
+			return;
+		}
+		Console.WriteLine("no input field in \"" + rest + "\"");
+	}
+}

@@ -1,0 +1,115 @@
+// The scene table: what each of the game's scenes holds, in place of Unity's scene files. A scene
+// names its root objects and scripts and gives only the values its inspector set (which data
+// source the battle reads, an array's length, a collider, a number); the engine's SceneBuilder
+// wires every other reference by its one rule.
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+
+static class SceneTable
+{
+	internal static readonly string[] Names = { "game play", "testing" };
+
+	static List<string> s_Inspector = new List<string>();
+
+	/// <summary>Registers the scenes; inspector values from the command line ("Type.field=value") apply to every scene.</summary>
+	internal static void Register(List<string> inspector) {
+		s_Inspector = inspector;
+		Scenes.Register("game play", () => Finish(GamePlay(new SceneBuilder(), typeof(LocalGamePlayPostman))));
+		Scenes.Register("testing", () => Finish(Testing(new SceneBuilder())));
+	}
+
+	static void Finish(SceneBuilder b) {
+		foreach (string entry in s_Inspector) {
+			int eq = entry.IndexOf('=');
+			int dot = entry.IndexOf('.');
+			Type type = typeof(GamePlayManager).Assembly.GetType(entry.Substring(0, dot));
+			Component target = type == null ? null : b.Find(type);
+			if (target == null) {
+				Console.Error.WriteLine("No " + entry.Substring(0, dot) + " in this scene for " + entry);
+				continue;
+			}
+			string member = entry.Substring(dot + 1, eq - dot - 1);
+			string value = entry.Substring(eq + 1);
+			System.Reflection.FieldInfo field = target.GetType().GetField(member);
+			if (field != null && field.FieldType == typeof(string[])) b.Set(target, member, value.Split(','));
+			else b.Set(target, member, value);
+		}
+		b.Finish();
+	}
+
+	/// <summary>The battle scene: the game manager and its controllers, reading from the given data source.</summary>
+	static SceneBuilder GamePlay(SceneBuilder b, Type dataSource) {
+		GameObject ui = b.Root("UI Root", typeof(UIRoot));
+		b.Child(ui, "Camera", typeof(Camera), typeof(UICamera));
+
+		GameObject manager = b.Root("GamePlayManager", typeof(GamePlayManager), dataSource,
+			typeof(GamePlayEventCenter), typeof(DeadFlow), typeof(SummonFlow));
+		GamePlayManager gm = manager.GetComponent<GamePlayManager>();
+		b.Set(gm, "dungeonDataPostman", manager.GetComponent(dataSource));
+		b.Set(gm, "hero", b.Root("hero", typeof(DCPlayer)).GetComponent<DCPlayer>());
+		b.Set(gm, "dungeon", b.Root("dungeon", typeof(DCPlayer)).GetComponent<DCPlayer>());
+		b.Set(gm.hero, "heroBehaviorController", null);
+		b.Set(gm.dungeon, "heroBehaviorController", null);
+
+		GamePlayUIController uiController = b.Root("GamePlayUIController", typeof(GamePlayUIController)).GetComponent<GamePlayUIController>();
+		b.Set(uiController, "passButton", b.Child(uiController.gameObject, "passButton", typeof(UISprite), typeof(BoxCollider), typeof(DCUIEventHandler)));
+		b.Set(uiController, "skillIcons", new SkillIcon[3]);
+		b.Set(uiController, "battlefieldFrame", b.Child(uiController.gameObject, "battlefieldFrame", typeof(UIWidget)));
+		b.Root("StepController", typeof(StepController));
+
+		Battlefield bf = b.Root("Battlefield", typeof(Battlefield), typeof(UnitController), typeof(CastleController), typeof(ChestController)).GetComponent<Battlefield>();
+		b.Set(bf, "columnNum", 5);
+		b.Set(bf, "rowNum", 5);
+		b.Set(bf, "widthOfCheck", 128f);
+		b.Set(bf, "heightOfCheck", 128f);
+
+		GameObject detail = b.Root("DetailPanel", typeof(DetailPanel));
+		b.Child(detail, "backButtonSprite", typeof(UIWidget), typeof(DCUIEventHandler));
+		b.Root("GamePlayPrefabCenter", typeof(GamePlayPrefabCenter));
+		DCResourcePool pool = b.Root("DCResourcePool", typeof(DCResourcePool)).GetComponent<DCResourcePool>();
+		b.Set(pool, "initData", PoolData());
+
+		DCDialogController dialogs = b.Root("DCDialogController", typeof(DCDialogController)).GetComponent<DCDialogController>();
+		b.Set(dialogs, "dialogs", new List<DialogProxy> { null });
+		return b;
+	}
+
+	/// <summary>The game's scripted checks: the battle scene with TestingChain and TestingPrefabs on one object.</summary>
+	static SceneBuilder Testing(SceneBuilder b) {
+		GamePlay(b, typeof(FooDungeonDataPostman));
+		b.Root("TestingChain", typeof(TestingChain), typeof(TestingPrefabs));
+		return b;
+	}
+
+	/// <summary>The pooled board objects and effects: pool key, prefab path, number made at start.</summary>
+	static DCResourcePool.PrefabData[] PoolData() {
+		List<DCResourcePool.PrefabData> data = new List<DCResourcePool.PrefabData>();
+		foreach (string key in new[] { "flag default", "flag action", "flag confirm", "flag sacrifice", "castle", "chest", "chest light", "chest explosion", "number", "morale", "firestorm", "dungeon utl keelung" })
+			data.Add(Pooled(key, "Prefab/" + key));
+		foreach (string key in Effects)
+			data.Add(Pooled(key, "Prefab/effect"));
+		return data.ToArray();
+	}
+
+	static DCResourcePool.PrefabData Pooled(string key, string path) {
+		DCResourcePool.PrefabData d = new DCResourcePool.PrefabData();
+		d.prefabName = key;
+		d.pathName = path;
+		d.baseNumber = 1;
+		return d;
+	}
+
+	// Effect keys the code asks the pool for, and the summon effects of the pieces.
+	static readonly string[] Effects = {
+		"alert", "arrow", "beam", "beam purple", "broken heart", "charge end", "circular light", "crystal01", "dark ball",
+		"dead", "donut teleporter", "double fire ball purple", "drop", "electricity bolt", "fire circle 01",
+		"fire puff sharp 01", "fireball", "fireball ps", "firework blue", "flash", "flash fx", "ground aura", "ground burst01",
+		"ground impact", "heal01", "hemi sphere", "hit", "hit ice", "hit light", "ice ball", "landing03", "light ball",
+		"light glow pink", "lightning circle", "lightning ground", "lightning loop", "magic aura b runic", "magic aura c blue",
+		"magic aura c red", "magic aura runic blue", "magical ring", "meteor02", "pick up diamond", "pickup heart",
+		"pickup heart 3", "pickup smiley", "pl eletric 02", "pl eletric explosion 02", "pl rainbow blaze 03", "plasma ball",
+		"poison ball", "poison splash 02", "power aura", "ripple", "rock", "sacrifice aura", "shell", "skull resonance",
+		"sky rays", "small explosion", "soft star", "sonic", "sprite ball", "storm aura", "vortex tornado"
+	};
+}
