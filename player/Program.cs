@@ -21,7 +21,6 @@ static class Program
 			else scene = arg;
 		}
 		SceneTable.Register(inspector);
-		DebugDictionary.Load();
 		if (!Scenes.Has(scene)) {
 			Console.Error.WriteLine("No scene named \"" + scene + "\". Scenes: " + string.Join(", ", SceneTable.Names));
 			return 1;
