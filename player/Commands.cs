@@ -15,7 +15,7 @@ static class Commands
 		switch (verb) {
 		case "show":
 			foreach (GameObject root in SceneManager.GetActiveScene().GetRootGameObjects())
-				foreach (string shown in Show(root, 0)) Console.WriteLine(shown);
+				foreach (string shown in Show(root, root.name, 0)) Console.WriteLine(shown);
 			break;
 		case "tap":
 			GameObject target = Find(rest);
@@ -43,34 +43,62 @@ static class Commands
 
 	/// <summary>
 	/// The active objects under go, indented; an object is listed when it or something below it
-	/// shows a text or can be tapped.
+	/// shows a text or can be tapped. Something that can be tapped shows where it is on screen.
+	/// Siblings of one name are told apart as name#1, name#2...
 	/// </summary>
-	static List<string> Show(GameObject go, int depth) {
+	static List<string> Show(GameObject go, string name, int depth) {
 		List<string> lines = new List<string>();
 		if (!go.activeInHierarchy) return lines;
 		List<string> below = new List<string>();
-		for (int i = 0; i < go.transform.childCount; i++)
-			below.AddRange(Show(go.transform.GetChild(i).gameObject, depth + 1));
+		for (int i = 0; i < go.transform.childCount; i++) {
+			GameObject child = go.transform.GetChild(i).gameObject;
+			below.AddRange(Show(child, Numbered(go.transform, child.transform), depth + 1));
+		}
 		UILabel label = go.GetComponent<UILabel>();
 		string text = label != null && label.enabled && !string.IsNullOrEmpty(label.text) ? label.text : null;
 		bool tap = Tappable(go);
 		if (text == null && !tap && below.Count == 0) return lines;
-		StringBuilder sb = new StringBuilder(new string(' ', depth * 2)).Append(go.name);
+		StringBuilder sb = new StringBuilder(new string(' ', depth * 2)).Append(name);
 		if (text != null) sb.Append(" \"").Append(text.Replace("\n", "\\n")).Append('"');
-		if (tap) sb.Append(" [tap]");
+		if (tap) {
+			Vector3 p = go.transform.position;
+			sb.Append(" [tap] at ").Append(Mathf.RoundToInt(p.x)).Append(',').Append(Mathf.RoundToInt(p.y));
+		}
 		lines.Add(sb.ToString());
 		lines.AddRange(below);
 		return lines;
+	}
+
+	/// <summary>The child's name, with #k when it shares the name with other children.</summary>
+	static string Numbered(Transform parent, Transform child) {
+		int count = 0, index = 0;
+		for (int i = 0; i < parent.childCount; i++) {
+			if (parent.GetChild(i).name != child.name) continue;
+			count++;
+			if (parent.GetChild(i) == child) index = count;
+		}
+		return count > 1 ? child.name + "#" + index : child.name;
+	}
+
+	/// <summary>The k-th child of that name ("name#k"), or the first one.</summary>
+	static Transform Child(Transform parent, string name) {
+		int k = 1, hash = name.LastIndexOf('#');
+		if (hash > 0 && int.TryParse(name.Substring(hash + 1), out k)) name = name.Substring(0, hash);
+		else k = 1;
+		for (int i = 0; i < parent.childCount; i++)
+			if (parent.GetChild(i).name == name && --k == 0) return parent.GetChild(i);
+		return null;
 	}
 
 	/// <summary>An active object by a path of names from a root, or by its name (tappable ones first).</summary>
 	static GameObject Find(string nameOrPath) {
 		GameObject[] roots = SceneManager.GetActiveScene().GetRootGameObjects();
 		if (nameOrPath.Contains("/")) {
-			string[] parts = nameOrPath.Split(new[] { '/' }, 2);
+			string[] parts = nameOrPath.Split('/');
 			foreach (GameObject root in roots) {
 				if (root.name != parts[0] || !root.activeInHierarchy) continue;
-				Transform t = root.transform.Find(parts[1]);
+				Transform t = root.transform;
+				for (int i = 1; i < parts.Length && t != null; i++) t = Child(t, parts[i]);
 				if (t != null && t.gameObject.activeInHierarchy) return t.gameObject;
 			}
 			return null;

@@ -6,14 +6,14 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 
-static class SceneTable
+public static class SceneTable
 {
 	internal static readonly string[] Names = { "game play", "testing" };
 
 	static List<string> s_Inspector = new List<string>();
 
 	/// <summary>Registers the scenes; inspector values from the command line ("Type.field=value") apply to every scene.</summary>
-	internal static void Register(List<string> inspector) {
+	public static void Register(List<string> inspector) {
 		s_Inspector = inspector;
 		Scenes.Register("game play", () => Finish(GamePlay(new SceneBuilder(), typeof(LocalGamePlayPostman))));
 		Scenes.Register("testing", () => Finish(Testing(new SceneBuilder())));
@@ -64,8 +64,9 @@ static class SceneTable
 		b.Set(bf, "widthOfCheck", 128f);
 		b.Set(bf, "heightOfCheck", 128f);
 
-		GameObject detail = b.Root("DetailPanel", typeof(DetailPanel));
+		GameObject detail = b.Child(ui, "DetailPanel", typeof(DetailPanel));
 		b.Child(detail, "backButtonSprite", typeof(UIWidget), typeof(DCUIEventHandler));
+		detail.SetActive(false);
 		b.Root("GamePlayPrefabCenter", typeof(GamePlayPrefabCenter));
 		DCResourcePool pool = b.Root("DCResourcePool", typeof(DCResourcePool)).GetComponent<DCResourcePool>();
 		b.Set(pool, "initData", PoolData());

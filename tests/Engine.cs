@@ -19,8 +19,42 @@ public abstract class EngineTest : IDisposable
 		EngineSettings.DataFolder = dataFolder;
 	}
 
-	public void Dispose() {
+	public virtual void Dispose() {
 		EngineLoop.Reset();
 		if (Directory.Exists(dataFolder)) Directory.Delete(dataFolder, true);
+	}
+}
+
+/// <summary>
+/// A test against the game-server stand-in, started in-process on a free loopback port, with a
+/// signed-in account: what LogoManager does at sign-in (a new account, then the chessman
+/// dictionary), done through the game's own Authentication and ChessPostman.
+/// </summary>
+public abstract class ServerTest : EngineTest
+{
+	protected readonly NomadsServer.GameServer server;
+
+	protected ServerTest() {
+		server = NomadsServer.GameServer.Start(0);
+		EngineSettings.ServerAddress = server.BaseAddress;
+	}
+
+	protected void signIn() {
+		bool done = false;
+		Authentication.instance.createAccount("tester", "", () => done = true, fail);
+		Assert.True(EngineLoop.RunUntil(() => done, 10f), "no account");
+		done = false;
+		ChessPostman.instance.checkChessmanDictionaryVersion(() => done = true, fail);
+		Assert.True(EngineLoop.RunUntil(() => done, 10f), "no chessman dictionary");
+	}
+
+	static void fail(ServerConnection.ErrorCode errorCode, string code, string errorMessage) {
+		Assert.Fail("server answered " + errorCode + " " + code + " " + errorMessage);
+	}
+
+	public override void Dispose() {
+		base.Dispose();
+		EngineSettings.ServerAddress = null;
+		server.Dispose();
 	}
 }

@@ -11,7 +11,8 @@ namespace UnityEngine
 	/// NOMADS_DATA, the folder holding PlayerPrefs and persistentDataPath (default ~/.nomads);
 	/// NOMADS_SERVER, the address that replaces the game server address the code names
 	/// (https://game-server.example/), e.g. http://127.0.0.1:5080/;
-	/// NOMADS_RESOURCES, the Resources folder (default: Resources beside the program).
+	/// NOMADS_RESOURCES, the Resources folder (default: Resources beside the program);
+	/// NOMADS_SEED, a seed for UnityEngine.Random, so a run repeats (default: none).
 	/// </summary>
 	public static class EngineSettings
 	{

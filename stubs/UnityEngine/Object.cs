@@ -8,6 +8,8 @@ namespace UnityEngine
 {
 	public class Object
 	{
+		static int s_LastInstanceID;
+		readonly int m_InstanceID = System.Threading.Interlocked.Increment(ref s_LastInstanceID);
 		string m_Name = "";
 		internal bool m_Destroyed;
 		internal bool m_DestroyQueued;
@@ -17,8 +19,9 @@ namespace UnityEngine
 			set { m_Name = value; }
 		}
 
+		/// <summary>Numbered in creation order, so hashing objects gives the same order every run.</summary>
 		public int GetInstanceID() {
-			return System.Runtime.CompilerServices.RuntimeHelpers.GetHashCode(this);
+			return m_InstanceID;
 		}
 
 		internal static bool IsNull(Object o) {

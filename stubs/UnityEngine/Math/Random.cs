@@ -1,13 +1,20 @@
 // Part of the Unity engine stand-in: UnityEngine.Random, the engine's random numbers.
-// One System.Random behind it; unseeded unless InitState (or seed) sets a seed, so runs can repeat.
+// One System.Random behind it; unseeded unless InitState sets a seed or the setting NOMADS_SEED
+// gives one, so runs can repeat.
 using System;
 
 namespace UnityEngine
 {
     public static class Random
     {
-        private static System.Random generator = new System.Random();
+        private static System.Random generator = FromSetting();
         private static int currentSeed;
+
+        static System.Random FromSetting()
+        {
+            string seed = Environment.GetEnvironmentVariable("NOMADS_SEED");
+            return seed == null ? new System.Random() : new System.Random(int.Parse(seed));
+        }
 
         public static void InitState(int seed)
         {
