@@ -18,6 +18,10 @@ static class Commands
 				foreach (string shown in Show(root, root.name, 0)) Console.WriteLine(shown);
 			break;
 		case "tap":
+			if (rest.Length == 0) {
+				UICamera.TapNothing();
+				break;
+			}
 			GameObject target = Find(rest);
 			if (target == null) Console.WriteLine("no object \"" + rest + "\"");
 			else if (!UICamera.Tap(target)) Console.WriteLine("\"" + rest + "\" cannot be tapped");
@@ -31,7 +35,7 @@ static class Commands
 			else Console.WriteLine("wait <seconds>");
 			break;
 		default:
-			Console.WriteLine("commands: show, tap <name or path>, type <name or path> <text>, wait <seconds>, quit");
+			Console.WriteLine("commands: show, tap <name or path>, tap (on empty space), type <name or path> <text>, wait <seconds>, quit");
 			break;
 		}
 	}

@@ -1,10 +1,9 @@
 // Part of the NGUI stand-in: BetterList<T>, NGUI's growable list with a public `size` and a
 // Sort that takes a comparison delegate (used by DCWrapContent with UIGrid.SortVertical).
 using System;
-using System.Collections;
 using System.Collections.Generic;
 
-public class BetterList<T> : IEnumerable<T>
+public class BetterList<T>
 {
 	public delegate int CompareFunc(T left, T right);
 
@@ -18,10 +17,6 @@ public class BetterList<T> : IEnumerable<T>
 			if (i < 0 || i >= size) throw new ArgumentOutOfRangeException("i");
 			return mItems[i];
 		}
-		set {
-			if (i < 0 || i >= size) throw new ArgumentOutOfRangeException("i");
-			mItems[i] = value;
-		}
 	}
 
 	public void Add(T item) {
@@ -32,31 +27,6 @@ public class BetterList<T> : IEnumerable<T>
 	public void Clear() {
 		Array.Clear(mItems, 0, mItems.Length);
 		size = 0;
-	}
-
-	public bool Contains(T item) {
-		return IndexOf(item) >= 0;
-	}
-
-	public int IndexOf(T item) {
-		EqualityComparer<T> eq = EqualityComparer<T>.Default;
-		for (int i = 0; i < size; i++)
-			if (eq.Equals(mItems[i], item)) return i;
-		return -1;
-	}
-
-	public bool Remove(T item) {
-		int i = IndexOf(item);
-		if (i < 0) return false;
-		RemoveAt(i);
-		return true;
-	}
-
-	public void RemoveAt(int index) {
-		if (index < 0 || index >= size) return;
-		size--;
-		Array.Copy(mItems, index + 1, mItems, index, size - index);
-		mItems[size] = default(T);
 	}
 
 	/// <summary>A stable sort by the comparison.</summary>
@@ -70,17 +40,4 @@ public class BetterList<T> : IEnumerable<T>
 		for (int i = 0; i < size; i++) mItems[i] = indexed[i].Value;
 	}
 
-	public T[] ToArray() {
-		T[] copy = new T[size];
-		Array.Copy(mItems, copy, size);
-		return copy;
-	}
-
-	public IEnumerator<T> GetEnumerator() {
-		for (int i = 0; i < size; i++) yield return mItems[i];
-	}
-
-	IEnumerator IEnumerable.GetEnumerator() {
-		return GetEnumerator();
-	}
 }

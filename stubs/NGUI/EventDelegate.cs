@@ -12,17 +12,7 @@ public class EventDelegate
 	/// <summary>Dropped from its list the first time the list is executed.</summary>
 	public bool oneShot;
 
-	public EventDelegate() { }
-
 	public EventDelegate(Callback call) {
-		mCallback = call;
-	}
-
-	public bool isValid {
-		get { return mCallback != null; }
-	}
-
-	public void Set(Callback call) {
 		mCallback = call;
 	}
 
@@ -101,11 +91,4 @@ public class EventDelegate
 		}
 	}
 
-	/// <summary>True when the list holds at least one entry with a callback.</summary>
-	public static bool IsValid(List<EventDelegate> list) {
-		if (list == null) return false;
-		foreach (EventDelegate del in list)
-			if (del != null && del.isValid) return true;
-		return false;
-	}
 }

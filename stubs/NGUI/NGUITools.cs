@@ -44,7 +44,6 @@ public static class NGUITools
 			s_Source = host.GetComponent<AudioSource>();
 			if (s_Source == null) s_Source = host.AddComponent<AudioSource>();
 		}
-		s_Source.pitch = pitch;
 		s_Source.PlayOneShot(clip, volume);
 		return s_Source;
 	}

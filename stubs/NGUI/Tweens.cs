@@ -159,16 +159,6 @@ public class TweenTransform : UITweener
 	Quaternion mStartRotation = Quaternion.identity;
 	Vector3 mStartScale = Vector3.one;
 
-	public Transform from {
-		get { return mFrom; }
-		set { mFrom = value; }
-	}
-
-	public Transform to {
-		get { return mTo; }
-		set { mTo = value; }
-	}
-
 	void TakeStart() {
 		Transform f = mFrom != null ? mFrom : transform;
 		mStartPosition = f.position;
@@ -183,10 +173,6 @@ public class TweenTransform : UITweener
 		t.position = mStartPosition * (1f - factor) + mTo.position * factor;
 		t.rotation = Quaternion.Slerp(mStartRotation, mTo.rotation, factor);
 		t.localScale = mStartScale * (1f - factor) + mTo.localScale * factor;
-	}
-
-	public static TweenTransform Begin(GameObject go, float duration, Transform to) {
-		return Begin(go, duration, null, to);
 	}
 
 	public static TweenTransform Begin(GameObject go, float duration, Transform from, Transform to) {

@@ -15,10 +15,6 @@ public class UICamera : MonoBehaviour
 	public class MouseOrTouch
 	{
 		public GameObject pressed;
-		public GameObject current;
-		public Vector2 pos;
-		public Vector2 delta;
-		public int clickCount;
 	}
 
 	/// <summary>Told of every press and release, before the object itself.</summary>
@@ -80,11 +76,10 @@ public class UICamera : MonoBehaviour
 	}
 
 	/// <summary>
-	/// The first half of a tap, for a touch that is held (a long press): go becomes the pressed
-	/// object, onPress(go, true), OnPress(true), and go is selected. Same checks as Tap. A touch
-	/// still held is released first.
+	/// The first half of a tap: go becomes the pressed object, onPress(go, true), OnPress(true),
+	/// and go is selected. A touch still held is released first.
 	/// </summary>
-	public static bool Press(GameObject go) {
+	static bool Press(GameObject go) {
 		if (go == null || !go.activeInHierarchy || !HasEnabledCollider(go)) return false;
 		PressObject(go);
 		return true;
@@ -94,7 +89,7 @@ public class UICamera : MonoBehaviour
 	/// The second half: onPress(go, false), OnPress(false), OnClick, and nothing is pressed any
 	/// more. False when nothing was pressed.
 	/// </summary>
-	public static bool Release() {
+	static bool Release() {
 		if (currentTouch == null) currentTouch = new MouseOrTouch();
 		MouseOrTouch touch = currentTouch;
 		GameObject go = touch.pressed;
@@ -102,14 +97,12 @@ public class UICamera : MonoBehaviour
 		try {
 			if (onPress != null) onPress(go, false);
 			go.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
-			touch.clickCount++;
 			go.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
 		} catch (System.Exception e) {
 			// As in the engine, a script's exception is logged and this step of the touch goes no further.
 			Debug.LogException(e);
 		} finally {
 			touch.pressed = null;
-			touch.current = null;
 		}
 		return true;
 	}
@@ -119,8 +112,6 @@ public class UICamera : MonoBehaviour
 		if (currentTouch.pressed != null) Release();
 		MouseOrTouch touch = currentTouch;
 		touch.pressed = go;
-		touch.current = go;
-		touch.delta = Vector2.zero;
 		try {
 			if (onPress != null) onPress(go, true);
 			go.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);

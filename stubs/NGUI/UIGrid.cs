@@ -34,15 +34,11 @@ public class UIGrid : MonoBehaviour
 		return b.localPosition.y.CompareTo(a.localPosition.y);
 	}
 
-	public static int SortHorizontal(Transform a, Transform b) {
-		return a.localPosition.x.CompareTo(b.localPosition.x);
-	}
-
 	public static int SortByName(Transform a, Transform b) {
 		return string.CompareOrdinal(a.name, b.name);
 	}
 
-	public List<Transform> GetChildList() {
+	List<Transform> GetChildList() {
 		List<Transform> list = new List<Transform>();
 		Transform t = transform;
 		for (int i = 0; i < t.childCount; i++) {
@@ -91,7 +87,7 @@ public class UITable : MonoBehaviour
 		set { if (value) { mReposition = true; enabled = true; } }
 	}
 
-	public List<Transform> GetChildList() {
+	List<Transform> GetChildList() {
 		List<Transform> list = new List<Transform>();
 		Transform t = transform;
 		for (int i = 0; i < t.childCount; i++) {

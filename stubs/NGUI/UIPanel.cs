@@ -40,12 +40,6 @@ public class UIPanel : MonoBehaviour
 		set { mClipOffset = value; }
 	}
 
-	/// <summary>The clip region in local space: centre x, centre y, width, height.</summary>
-	public Vector4 baseClipRegion {
-		get { return mClipRegion; }
-		set { mClipRegion = value; }
-	}
-
 	/// <summary>The clip region's corners in world space: bottom-left, top-left, top-right, bottom-right.</summary>
 	public Vector3[] worldCorners {
 		get {
@@ -74,21 +68,12 @@ public class UIRoot : MonoBehaviour
 {
 	static readonly List<UIRoot> s_Roots = new List<UIRoot>();
 
-	/// <summary>The roots that are active and enabled.</summary>
-	public static List<UIRoot> list {
-		get { return s_Roots; }
-	}
-
 	void OnEnable() {
 		if (!s_Roots.Contains(this)) s_Roots.Add(this);
 	}
 
 	void OnDisable() {
 		s_Roots.Remove(this);
-	}
-
-	public static void Broadcast(string funcName) {
-		Broadcast(funcName, null);
 	}
 
 	/// <summary>BroadcastMessage(funcName, param) through the tree of every active UIRoot.</summary>

@@ -76,11 +76,6 @@ public class UIScrollBar : UIProgressBar
 {
 	float mBarSize = 1f;
 
-	/// <summary>How much of the content is visible, 0 to 1.</summary>
-	public float barSize {
-		get { return mBarSize; }
-		set { mBarSize = Mathf.Clamp01(value); }
-	}
 }
 
 public class UIScrollView : MonoBehaviour
@@ -155,10 +150,6 @@ public class UICenterOnChild : MonoBehaviour
 
 	GameObject mCenteredObject;
 
-	public GameObject centeredObject {
-		get { return mCenteredObject; }
-	}
-
 	/// <summary>Centres on target (a child of the scroll view's content) and calls onCenter with it.</summary>
 	public void CenterOn(Transform target) {
 		if (target == null) return;
@@ -177,11 +168,6 @@ public class UITextList : MonoBehaviour
 
 	readonly List<string> mParagraphs = new List<string>();
 	float mScroll;
-
-	/// <summary>The lines, oldest first.</summary>
-	public IList<string> paragraphs {
-		get { return mParagraphs.AsReadOnly(); }
-	}
 
 	/// <summary>0 (top) to 1 (bottom); the scroll bar follows.</summary>
 	public float scrollValue {

@@ -133,14 +133,4 @@ public class UIInput : MonoBehaviour
 		if (label != null) label.text = mValue.Length > 0 ? mValue : mDefaultText;
 	}
 
-	/// <summary>As the Enter key does: runs onSubmit.</summary>
-	public void Submit() {
-		UIInput previous = current;
-		current = this;
-		try {
-			EventDelegate.Execute(onSubmit);
-		} finally {
-			current = previous;
-		}
-	}
 }

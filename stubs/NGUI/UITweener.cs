@@ -35,7 +35,6 @@ public abstract class UITweener : MonoBehaviour
 	public bool ignoreTimeScale = true;
 	public float delay;
 	public float duration = 1f;
-	public int tweenGroup;
 	public List<EventDelegate> onFinished = new List<EventDelegate>();
 
 	float mFactor;
@@ -136,33 +135,8 @@ public abstract class UITweener : MonoBehaviour
 		EventDelegate.Set(onFinished, del);
 	}
 
-	public void AddOnFinished(EventDelegate.Callback del) {
-		EventDelegate.Add(onFinished, del);
-	}
-
 	public void RemoveOnFinished(EventDelegate del) {
 		if (onFinished != null) onFinished.Remove(del);
-	}
-
-	/// <summary>Back to the start: factor 0 (1 when playing backwards), delay counted again.</summary>
-	public void ResetToBeginning() {
-		mStarted = false;
-		mFactor = mDirection < 0f ? 1f : 0f;
-		Sample(mFactor, false);
-	}
-
-	public void PlayForward() {
-		Play(true);
-	}
-
-	public void PlayReverse() {
-		Play(false);
-	}
-
-	/// <summary>Runs the tween forward or backward from where it is.</summary>
-	public void Play(bool forward) {
-		mDirection = forward ? 1f : -1f;
-		enabled = true;
 	}
 
 	/// <summary>

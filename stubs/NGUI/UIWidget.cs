@@ -93,7 +93,6 @@ public class UILabel : UIWidget
 	NGUIText.Alignment mAlignment = NGUIText.Alignment.Automatic;
 	UIFont mFont;
 	Overflow mOverflow = Overflow.ShrinkContent;
-	int mSpacingX;
 	int mSpacingY;
 	bool mEncoding = true;
 
@@ -110,7 +109,7 @@ public class UILabel : UIWidget
 
 	/// <summary>The font's own size, or the label's size when it has no font.</summary>
 	public int defaultFontSize {
-		get { return mFont != null ? mFont.defaultSize : mFontSize; }
+		get { return mFont != null ? mFont.mDefaultSize : mFontSize; }
 	}
 
 	public NGUIText.Alignment alignment {
@@ -126,11 +125,6 @@ public class UILabel : UIWidget
 	public Overflow overflowMethod {
 		get { return mOverflow; }
 		set { mOverflow = value; }
-	}
-
-	public int spacingX {
-		get { return mSpacingX; }
-		set { mSpacingX = value; }
 	}
 
 	public int spacingY {
@@ -185,16 +179,11 @@ public class UIAtlas : MonoBehaviour
 public class UIFont : MonoBehaviour
 {
 	UIFont mReplacement;
-	int mDefaultSize = 16;
+	internal int mDefaultSize = 16;
 
 	public UIFont replacement {
 		get { return mReplacement; }
 		set { mReplacement = value == this ? null : value; }
-	}
-
-	public int defaultSize {
-		get { return mReplacement != null ? mReplacement.defaultSize : mDefaultSize; }
-		set { mDefaultSize = value; }
 	}
 }
 

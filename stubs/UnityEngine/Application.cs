@@ -18,7 +18,7 @@ namespace UnityEngine
 	{
 		public const string CodeServerAddress = "https://game-server.example/";
 
-		static string s_DataFolder, s_ServerAddress, s_ResourcesFolder;
+		static string s_DataFolder, s_ServerAddress;
 
 		public static string DataFolder {
 			get {
@@ -37,10 +37,9 @@ namespace UnityEngine
 
 		public static string ResourcesFolder {
 			get {
-				return s_ResourcesFolder ?? Environment.GetEnvironmentVariable("NOMADS_RESOURCES")
+				return Environment.GetEnvironmentVariable("NOMADS_RESOURCES")
 					?? Path.Combine(AppContext.BaseDirectory, "Resources");
 			}
-			set { s_ResourcesFolder = value; }
 		}
 	}
 
@@ -65,14 +64,12 @@ namespace UnityEngine
 				return;
 			}
 			World.UnloadScene();
-			Application.s_LoadedLevelName = name;
 			build();
 		}
 	}
 
 	public sealed class Application
 	{
-		internal static string s_LoadedLevelName = "";
 		static string s_PendingLevel;
 
 		public delegate void LogCallback(string condition, string stackTrace, LogType type);
@@ -82,10 +79,6 @@ namespace UnityEngine
 		internal static void Log(string message, string stackTrace, LogType type) {
 			LogCallback handler = logMessageReceived;
 			if (handler != null) handler(message, stackTrace, type);
-		}
-
-		public static string loadedLevelName {
-			get { return s_LoadedLevelName; }
 		}
 
 		/// <summary>Takes effect at the end of the frame.</summary>
@@ -102,7 +95,6 @@ namespace UnityEngine
 
 		internal static void Reset() {
 			s_PendingLevel = null;
-			s_LoadedLevelName = "";
 		}
 
 		public static string persistentDataPath {

@@ -20,9 +20,6 @@ namespace UnityEngine
 			get { return m_Text; }
 		}
 
-		public byte[] bytes {
-			get { return System.Text.Encoding.UTF8.GetBytes(m_Text); }
-		}
 	}
 
 	public class Texture : Object { }
@@ -31,15 +28,13 @@ namespace UnityEngine
 
 	public sealed class AnimationClip : Object
 	{
-		public float length { get; set; }
+		public float length { get; internal set; }
 	}
 
 	public class Material : Object
 	{
 		readonly Dictionary<string, Vector2> m_Offsets = new Dictionary<string, Vector2>();
 		readonly Dictionary<string, Vector2> m_Scales = new Dictionary<string, Vector2>();
-
-		public Texture mainTexture { get; set; }
 
 		public void SetTextureOffset(string propertyName, Vector2 offset) {
 			m_Offsets[propertyName] = offset;
@@ -139,9 +134,7 @@ namespace UnityEngine
 	{
 		public AudioClip clip { get; set; }
 		public float volume { get; set; } = 1f;
-		public float pitch { get; set; } = 1f;
 		public bool mute { get; set; }
-		public bool loop { get; set; }
 		public bool isPlaying { get; private set; }
 
 		public void Play() {
@@ -204,29 +197,19 @@ namespace UnityEngine
 				if (m_Material == null) m_Material = new Material();
 				return m_Material;
 			}
-			set { m_Material = value; }
 		}
 	}
 
+	/// <summary>A visual effect: nothing to play here.</summary>
 	public sealed class ParticleSystem : Component
 	{
-		public bool isPlaying { get; private set; }
+		public void Play() { }
 
-		public void Play() {
-			isPlaying = true;
-		}
+		public void Play(bool withChildren) { }
 
-		public void Play(bool withChildren) {
-			isPlaying = true;
-		}
+		public void Stop() { }
 
-		public void Stop() {
-			isPlaying = false;
-		}
-
-		public void Stop(bool withChildren) {
-			isPlaying = false;
-		}
+		public void Stop(bool withChildren) { }
 
 		public void Clear() { }
 
@@ -261,10 +244,6 @@ namespace UnityEngine.SceneManagement
 	/// <summary>The loaded scene; the player lists its root objects (those kept across loads too).</summary>
 	public struct Scene
 	{
-		public string name {
-			get { return Application.loadedLevelName; }
-		}
-
 		public GameObject[] GetRootGameObjects() {
 			return World.Roots().ToArray();
 		}

@@ -32,10 +32,6 @@ namespace UnityEngine
 			return m_GameObject.GetComponent<T>();
 		}
 
-		public T[] GetComponents<T>() {
-			return m_GameObject.GetComponents<T>();
-		}
-
 		public T GetComponentInChildren<T>() {
 			return m_GameObject.GetComponentInChildren<T>();
 		}
@@ -50,22 +46,6 @@ namespace UnityEngine
 
 		public void GetComponentsInChildren<T>(bool includeInactive, List<T> results) {
 			m_GameObject.GetComponentsInChildren<T>(includeInactive, results);
-		}
-
-		public T GetComponentInParent<T>() {
-			return m_GameObject.GetComponentInParent<T>();
-		}
-
-		public void SendMessage(string methodName) {
-			m_GameObject.SendMessage(methodName);
-		}
-
-		public void SendMessage(string methodName, object value) {
-			m_GameObject.SendMessage(methodName, value);
-		}
-
-		public void SendMessage(string methodName, object value, SendMessageOptions options) {
-			m_GameObject.SendMessage(methodName, value, options);
 		}
 
 		public void BroadcastMessage(string methodName, object parameter, SendMessageOptions options) {
@@ -114,10 +94,6 @@ namespace UnityEngine
 			return co;
 		}
 
-		public void StopAllCoroutines() {
-			Scheduler.StopAll(this);
-		}
-
 		/// <summary>Calls the named method of this script after time seconds of scaled game time.</summary>
 		public void Invoke(string methodName, float time) {
 			Invoker.Add(this, methodName, time, -1f);
@@ -135,13 +111,6 @@ namespace UnityEngine
 			Invoker.Cancel(this, methodName);
 		}
 
-		public bool IsInvoking(string methodName) {
-			return Invoker.IsInvoking(this, methodName);
-		}
-
-		public static void print(object message) {
-			Debug.Log(message);
-		}
 	}
 
 	/// <summary>A data object that lives outside the scene; Awake and OnEnable run in CreateInstance.</summary>

@@ -27,12 +27,7 @@ namespace UnityEngine
 	public sealed class WaitForFixedUpdate : YieldInstruction { }
 
 	/// <summary>Returned by Resources.UnloadUnusedAssets; it is already done.</summary>
-	public class AsyncOperation : YieldInstruction
-	{
-		public bool isDone {
-			get { return true; }
-		}
-	}
+	public class AsyncOperation : YieldInstruction { }
 
 	public sealed class Coroutine : YieldInstruction
 	{
@@ -164,10 +159,6 @@ namespace UnityEngine
 
 		internal static void Cancel(MonoBehaviour target, string method) {
 			s_Calls.RemoveAll(c => ReferenceEquals(c.target, target) && (method == null || c.method == method));
-		}
-
-		internal static bool IsInvoking(MonoBehaviour target, string method) {
-			return s_Calls.Exists(c => ReferenceEquals(c.target, target) && c.method == method);
 		}
 
 		/// <summary>Calls every due method; a repeating call is due again after its rate.</summary>

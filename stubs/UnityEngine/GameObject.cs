@@ -35,10 +35,6 @@ namespace UnityEngine
 			get { return m_Transform; }
 		}
 
-		public GameObject gameObject {
-			get { return this; }
-		}
-
 		public bool activeSelf {
 			get { return m_ActiveSelf; }
 		}
@@ -110,15 +106,6 @@ namespace UnityEngine
 		public void GetComponentsInChildren<T>(bool includeInactive, List<T> results) {
 			results.Clear();
 			Collect(this, includeInactive, results, false);
-		}
-
-		public T GetComponentInParent<T>() {
-			for (Transform t = m_Transform; t != null; t = t.parent) {
-				if (!t.gameObject.activeInHierarchy) continue;
-				T found = t.gameObject.GetComponent<T>();
-				if (found != null) return found;
-			}
-			return default(T);
 		}
 
 		// Depth-first, pre-order: the object itself, then each child in sibling order.

@@ -21,22 +21,16 @@ namespace UnityEngine
 		}
 	}
 
-	public sealed class WWW : IDisposable
+	public sealed class WWW
 	{
 		static readonly HttpClient s_Client = new HttpClient { Timeout = TimeSpan.FromSeconds(30) };
 
-		public string url { get; private set; }
 		public string text { get; private set; }
 		public string error { get; private set; }
-
-		public bool isDone {
-			get { return true; }
-		}
 
 		public WWW(string url) : this(url, null) { }
 
 		public WWW(string url, WWWForm form) {
-			this.url = url;
 			string address = url;
 			string server = EngineSettings.ServerAddress;
 			if (!string.IsNullOrEmpty(server) && address.StartsWith(EngineSettings.CodeServerAddress))
@@ -53,6 +47,5 @@ namespace UnityEngine
 			}
 		}
 
-		public void Dispose() { }
 	}
 }

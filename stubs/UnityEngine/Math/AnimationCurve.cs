@@ -32,10 +32,6 @@ namespace UnityEngine
             }
         }
 
-        public int length { get { return _keys.Length; } }
-
-        public Keyframe this[int index] { get { return _keys[index]; } }
-
         // Adds a key with flat tangents; returns its index, or -1 if a key already sits at that time.
         public int AddKey(float time, float value)
         {
@@ -98,33 +94,5 @@ namespace UnityEngine
             return h00 * a.value + h10 * dt * m0 + h01 * b.value + h11 * dt * m1;
         }
 
-        // A straight line from (timeStart, valueStart) to (timeEnd, valueEnd).
-        public static AnimationCurve Linear(float timeStart, float valueStart, float timeEnd, float valueEnd)
-        {
-            if (timeStart == timeEnd)
-                return new AnimationCurve(new Keyframe(timeStart, valueStart));
-            float slope = (valueEnd - valueStart) / (timeEnd - timeStart);
-            return new AnimationCurve(
-                new Keyframe(timeStart, valueStart, 0f, slope),
-                new Keyframe(timeEnd, valueEnd, slope, 0f));
-        }
-
-        // An S-shaped curve, flat at both ends.
-        public static AnimationCurve EaseInOut(float timeStart, float valueStart, float timeEnd, float valueEnd)
-        {
-            if (timeStart == timeEnd)
-                return new AnimationCurve(new Keyframe(timeStart, valueStart));
-            return new AnimationCurve(
-                new Keyframe(timeStart, valueStart, 0f, 0f),
-                new Keyframe(timeEnd, valueEnd, 0f, 0f));
-        }
-
-        // The same value from timeStart to timeEnd.
-        public static AnimationCurve Constant(float timeStart, float timeEnd, float value)
-        {
-            return new AnimationCurve(
-                new Keyframe(timeStart, value, 0f, 0f),
-                new Keyframe(timeEnd, value, 0f, 0f));
-        }
     }
 }

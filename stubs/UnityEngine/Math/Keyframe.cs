@@ -24,11 +24,11 @@ namespace UnityEngine
             _outTangent = outTangent;
         }
 
-        public float time { get { return _time; } set { _time = value; } }
-        public float value { get { return _value; } set { _value = value; } }
+        public float time { get { return _time; } }
+        public float value { get { return _value; } }
 
         // Slope of the curve arriving at the key, and leaving it.
-        public float inTangent { get { return _inTangent; } set { _inTangent = value; } }
-        public float outTangent { get { return _outTangent; } set { _outTangent = value; } }
+        public float inTangent { get { return _inTangent; } }
+        public float outTangent { get { return _outTangent; } }
     }
 }

@@ -83,10 +83,6 @@ namespace UnityEngine
                     WrapDegrees((float)(ay * Mathf.Rad2Deg)),
                     WrapDegrees((float)(az * Mathf.Rad2Deg)));
             }
-            set
-            {
-                this = Euler(value);
-            }
         }
 
         private static float WrapDegrees(float angle)
@@ -163,15 +159,6 @@ namespace UnityEngine
         public static float Dot(Quaternion a, Quaternion b)
         {
             return a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w;
-        }
-
-        // Angle in degrees between two rotations.
-        public static float Angle(Quaternion a, Quaternion b)
-        {
-            float dot = Math.Min(Math.Abs(Dot(a, b)), 1f);
-            if (dot > 0.999999f)
-                return 0f;
-            return (float)(Math.Acos(dot) * 2.0 * Mathf.Rad2Deg);
         }
 
         public static Quaternion Lerp(Quaternion a, Quaternion b, float t)
@@ -263,13 +250,8 @@ namespace UnityEngine
 
         public override string ToString()
         {
-            return ToString("F1");
-        }
-
-        public string ToString(string format)
-        {
             CultureInfo c = CultureInfo.InvariantCulture;
-            return "(" + x.ToString(format, c) + ", " + y.ToString(format, c) + ", " + z.ToString(format, c) + ", " + w.ToString(format, c) + ")";
+            return "(" + x.ToString("F1", c) + ", " + y.ToString("F1", c) + ", " + z.ToString("F1", c) + ", " + w.ToString("F1", c) + ")";
         }
     }
 }

@@ -8,7 +8,6 @@ namespace UnityEngine
     public static class Random
     {
         private static System.Random generator = FromSetting();
-        private static int currentSeed;
 
         static System.Random FromSetting()
         {
@@ -18,15 +17,7 @@ namespace UnityEngine
 
         public static void InitState(int seed)
         {
-            currentSeed = seed;
             generator = new System.Random(seed);
-        }
-
-        // The seed last set (0 until one is set). Setting it restarts the sequence.
-        public static int seed
-        {
-            get { return currentSeed; }
-            set { InitState(value); }
         }
 
         // min <= result < max; min when max <= min.
@@ -67,48 +58,5 @@ namespace UnityEngine
             }
         }
 
-        // A random point inside (or on) the circle of radius 1.
-        public static Vector2 insideUnitCircle
-        {
-            get
-            {
-                while (true)
-                {
-                    Vector2 p = new Vector2(Range(-1f, 1f), Range(-1f, 1f));
-                    if (p.sqrMagnitude <= 1f)
-                        return p;
-                }
-            }
-        }
-
-        // A random point on the surface of the sphere of radius 1.
-        public static Vector3 onUnitSphere
-        {
-            get
-            {
-                while (true)
-                {
-                    Vector3 p = insideUnitSphere;
-                    float sq = p.sqrMagnitude;
-                    if (sq > 1e-6f)
-                        return p / (float)Math.Sqrt(sq);
-                }
-            }
-        }
-
-        // A uniformly random rotation.
-        public static Quaternion rotation
-        {
-            get
-            {
-                float u1 = value, u2 = value * 2f * Mathf.PI, u3 = value * 2f * Mathf.PI;
-                float a = (float)Math.Sqrt(1f - u1), b = (float)Math.Sqrt(u1);
-                return new Quaternion(
-                    a * (float)Math.Sin(u2),
-                    a * (float)Math.Cos(u2),
-                    b * (float)Math.Sin(u3),
-                    b * (float)Math.Cos(u3));
-            }
-        }
     }
 }

@@ -19,59 +19,15 @@ namespace UnityEngine
             _height = height;
         }
 
-        public float x { get { return _x; } set { _x = value; } }
-        public float y { get { return _y; } set { _y = value; } }
-        public float width { get { return _width; } set { _width = value; } }
-        public float height { get { return _height; } set { _height = value; } }
+        public float x { get { return _x; } }
+        public float y { get { return _y; } }
+        public float width { get { return _width; } }
+        public float height { get { return _height; } }
 
-        // Setting a side moves that side only; the opposite side stays where it was.
-        public float xMin
-        {
-            get { return _x; }
-            set { float max = xMax; _x = value; _width = max - value; }
-        }
-
-        public float yMin
-        {
-            get { return _y; }
-            set { float max = yMax; _y = value; _height = max - value; }
-        }
-
-        public float xMax
-        {
-            get { return _x + _width; }
-            set { _width = value - _x; }
-        }
-
-        public float yMax
-        {
-            get { return _y + _height; }
-            set { _height = value - _y; }
-        }
-
-        public Vector2 position
-        {
-            get { return new Vector2(_x, _y); }
-            set { _x = value.x; _y = value.y; }
-        }
-
-        public Vector2 size
-        {
-            get { return new Vector2(_width, _height); }
-            set { _width = value.x; _height = value.y; }
-        }
-
-        public Vector2 center
-        {
-            get { return new Vector2(_x + _width / 2f, _y + _height / 2f); }
-            set { _x = value.x - _width / 2f; _y = value.y - _height / 2f; }
-        }
-
-        // Inside when xMin <= x < xMax and yMin <= y < yMax.
-        public bool Contains(Vector2 point)
-        {
-            return point.x >= xMin && point.x < xMax && point.y >= yMin && point.y < yMax;
-        }
+        public float xMin { get { return _x; } }
+        public float yMin { get { return _y; } }
+        public float xMax { get { return _x + _width; } }
+        public float yMax { get { return _y + _height; } }
 
         public static bool operator ==(Rect lhs, Rect rhs)
         {
