@@ -84,6 +84,14 @@ public class ChessPostman {
     }
 
     public Dictionary<string,ChessmanData> getDictionary() {
+        // A scene started on its own, with no sign-in in this run, reads the copy that the last
+        // sign-in saved.
+        if(_versionData == null) {
+            var encryptedJson = DCIo.instance.readPersistentString("d_3");
+            if(encryptedJson != null) {
+                _versionData = JsonData<ChessmanVersionData>.convertFromJson(decrypt(encryptedJson));
+            }
+        }
         if(_versionData != null) {
             return _versionData.dictionary;
         } else {
