@@ -8,14 +8,16 @@ using UnityEngine;
 
 public static class SceneTable
 {
-	internal static readonly string[] Names = { "game play", "testing" };
+	internal static readonly string[] Names = { "logo", "game play", "tutorial 1", "testing" };
 
 	static List<string> s_Inspector = new List<string>();
 
 	/// <summary>Registers the scenes; inspector values from the command line ("Type.field=value") apply to every scene.</summary>
 	public static void Register(List<string> inspector) {
 		s_Inspector = inspector;
+		Scenes.Register("logo", () => Finish(Logo(new SceneBuilder())));
 		Scenes.Register("game play", () => Finish(GamePlay(new SceneBuilder(), typeof(LocalGamePlayPostman))));
+		Scenes.Register("tutorial 1", () => Finish(Tutorial(new SceneBuilder(), typeof(TutorialGameplay1), typeof(DCTutorial1), 0)));
 		Scenes.Register("testing", () => Finish(Testing(new SceneBuilder())));
 	}
 
@@ -38,10 +40,57 @@ public static class SceneTable
 		b.Finish();
 	}
 
-	/// <summary>The battle scene: the game manager and its controllers, reading from the given data source.</summary>
-	static SceneBuilder GamePlay(SceneBuilder b, Type dataSource) {
+	/// <summary>
+	/// The first scene: the logo, then the start prompt (once billing has answered), sign-in and
+	/// the account dialogs. The reset buttons call the manager as the scene wired them.
+	/// </summary>
+	static SceneBuilder Logo(SceneBuilder b) {
+		DialogController(UI(b));
+		b.Root("DCIAPAndroid", typeof(DCIAPAndroid));
+		b.Root("DCLocalization", typeof(DCLocalization));
+		b.Root("InitEnvironment", typeof(InitEnvironment));
+
+		LogoManager logo = b.Root("LogoManager", typeof(LogoManager)).GetComponent<LogoManager>();
+		b.Set(logo, "clickHandler", b.Child(logo.gameObject, "screen", typeof(UIWidget), typeof(DCUIEventHandler)));
+		GameObject start = b.Child(logo.gameObject, "start button", typeof(UISprite));
+		Label(b, start, "logo_tap_to_start");
+		start.SetActive(false);
+		b.Set(logo, "startButton", start);
+		b.Set(logo, "resetButton", Button(b, logo.gameObject, "reset button", logo.onClickResetButton));
+		b.Set(logo, "clearBattledataButton", Button(b, logo.gameObject, "clear battle data button", logo.onClickClearBattleDataButton));
+		return b;
+	}
+
+	static GameObject UI(SceneBuilder b) {
 		GameObject ui = b.Root("UI Root", typeof(UIRoot));
 		b.Child(ui, "Camera", typeof(Camera), typeof(UICamera));
+		return ui;
+	}
+
+	/// <summary>The dialogs every scene shows: an instance of the dialog controller prefab, under the UI root.</summary>
+	static void DialogController(GameObject ui) {
+		GameObject dialogs = (GameObject)UnityEngine.Object.Instantiate(Resources.Load(DialogControllerPrefab));
+		dialogs.name = "dialog controller";
+		dialogs.transform.SetParent(ui.transform, false);
+	}
+
+	const string DialogControllerPrefab = "Prefab/dialog controller";
+
+	/// <summary>A label whose text is the localized key.</summary>
+	static void Label(SceneBuilder b, GameObject parent, string key) {
+		b.Set(b.Child(parent, "label", typeof(UILabel), typeof(DCLocalize)).GetComponent<DCLocalize>(), "key", key);
+	}
+
+	/// <summary>A button whose click calls the method the scene gave it.</summary>
+	static GameObject Button(SceneBuilder b, GameObject parent, string name, EventDelegate.Callback onClick) {
+		GameObject button = b.Child(parent, name, typeof(UIButton), typeof(UISprite), typeof(BoxCollider));
+		EventDelegate.Set(button.GetComponent<UIButton>().onClick, onClick);
+		return button;
+	}
+
+	/// <summary>The battle scene: the game manager and its controllers, reading from the given data source.</summary>
+	static SceneBuilder GamePlay(SceneBuilder b, Type dataSource) {
+		GameObject ui = UI(b);
 
 		GameObject manager = b.Root("GamePlayManager", typeof(GamePlayManager), dataSource,
 			typeof(GamePlayEventCenter), typeof(DeadFlow), typeof(SummonFlow));
@@ -54,7 +103,8 @@ public static class SceneTable
 
 		GamePlayUIController uiController = b.Root("GamePlayUIController", typeof(GamePlayUIController)).GetComponent<GamePlayUIController>();
 		b.Set(uiController, "passButton", b.Child(uiController.gameObject, "passButton", typeof(UISprite), typeof(BoxCollider), typeof(DCUIEventHandler)));
-		b.Set(uiController, "skillIcons", new SkillIcon[3]);
+		b.Set(uiController, "skillIcons", SkillIcons(b, uiController, 3));
+		b.Set(uiController, "tempFocus", b.Child(uiController.gameObject, "tempFocus", typeof(UIWidget), typeof(DCUIEventHandler)));
 		b.Set(uiController, "battlefieldFrame", b.Child(uiController.gameObject, "battlefieldFrame", typeof(UIWidget)));
 		b.Root("StepController", typeof(StepController));
 
@@ -67,19 +117,39 @@ public static class SceneTable
 		GameObject detail = b.Child(ui, "DetailPanel", typeof(DetailPanel));
 		b.Child(detail, "backButtonSprite", typeof(UIWidget), typeof(DCUIEventHandler));
 		detail.SetActive(false);
+		DialogController(ui);
 		b.Root("GamePlayPrefabCenter", typeof(GamePlayPrefabCenter));
 		DCResourcePool pool = b.Root("DCResourcePool", typeof(DCResourcePool)).GetComponent<DCResourcePool>();
 		b.Set(pool, "initData", PoolData());
+		return b;
+	}
 
-		DCDialogController dialogs = b.Root("DCDialogController", typeof(DCDialogController)).GetComponent<DCDialogController>();
-		b.Set(dialogs, "dialogs", new List<DialogProxy> { null });
+	/// <summary>The skill dialog (hidden until a piece with several actions is tapped) and its icons, each taking its own taps.</summary>
+	static SkillIcon[] SkillIcons(SceneBuilder b, GamePlayUIController uiController, int count) {
+		GameObject dialog = b.Child(uiController.gameObject, "skillDialog", typeof(UISprite));
+		dialog.SetActive(false);
+		b.Set(uiController, "skillDialog", dialog);
+		SkillIcon[] icons = new SkillIcon[count];
+		for (int i = 0; i < count; i++) {
+			GameObject icon = b.Child(dialog, "skill icon " + (i + 1), typeof(SkillIcon), typeof(UIButtonScale), typeof(DCUIEventHandler));
+			icons[i] = icon.GetComponent<SkillIcon>();
+			b.Set(icons[i], "eventHandler", icon);
+		}
+		return icons;
+	}
+
+	/// <summary>A scripted battle: the battle scene with its tutorial script, reading the tutorial's data source.</summary>
+	static SceneBuilder Tutorial(SceneBuilder b, Type dataSource, Type tutorial, int index) {
+		GamePlay(b, dataSource);
+		b.Set(b.Root(tutorial.Name, tutorial).GetComponent(tutorial), "tutorialIndex", index);
 		return b;
 	}
 
 	/// <summary>The game's scripted checks: the battle scene with TestingChain and TestingPrefabs on one object.</summary>
 	static SceneBuilder Testing(SceneBuilder b) {
 		GamePlay(b, typeof(FooDungeonDataPostman));
-		b.Root("TestingChain", typeof(TestingChain), typeof(TestingPrefabs));
+		GameObject testing = b.Root("TestingChain", typeof(TestingChain), typeof(TestingPrefabs));
+		b.Set(testing.GetComponent<TestingPrefabs>(), "dialogControllerPrefab", Resources.Load(DialogControllerPrefab));
 		return b;
 	}
 

@@ -139,8 +139,9 @@ namespace UnityEngine
 				foreach (FieldInfo f in t.GetFields(Flags)) {
 					if (f.IsLiteral || f.IsInitOnly || f.IsDefined(typeof(NonSerializedAttribute), false)) continue;
 					if (!(f.IsPublic || (!standIn && f.IsDefined(typeof(SerializeField), false)))) continue;
-					if (m_Given.Contains(Key(owner, f.Name))) continue;
 					object value = f.GetValue(owner);
+					// A given value stays, except that a given array or list still has its missing elements wired.
+					if (m_Given.Contains(Key(owner, f.Name)) && !(value is IList)) continue;
 					object wired = WireValue(value, f.FieldType, prefix + f.Name, ownerObject, depth, queue, owner);
 					if (!ReferenceEquals(wired, value)) f.SetValue(owner, wired);
 				}
@@ -214,21 +215,24 @@ namespace UnityEngine
 		/// <summary>
 		/// Builds a prefab from its description (a "*.prefab.json" file under Resources): an object
 		/// {"name", "components": [type names], "animations": [clip names of its Animation],
-		/// "set": {"Type.member": value}, "children": [objects]}. A value is a number, text or
-		/// true/false; {"length": n} for an array of n elements wired by the rule; "@path" for the
-		/// object at that path below the prefab's root ("@" for the root); "res:path" for a Resources
-		/// asset.
+		/// "set": {"Type.member": value}, "active": false for an object that starts inactive,
+		/// "children": [objects]}. A child may say "prefab": "path" to be built from the description
+		/// at that Resources path first (its "@" paths then start at that child), then named and
+		/// given more by its own entries. A value is a number, text or true/false; {"length": n}
+		/// for an array or list of n elements wired by the rule; [values] for an array or list of
+		/// those values; "@path" for the object at that path below the prefab's root ("@" for the
+		/// root); "res:path" for a Resources asset.
 		/// </summary>
 		internal static GameObject BuildPrefab(string json) {
 			SceneBuilder builder = new SceneBuilder(true);
+			List<(GameObject root, GameObject go, JsonElement set)> sets = new List<(GameObject, GameObject, JsonElement)>();
 			using (JsonDocument doc = JsonDocument.Parse(json)) {
 				JsonElement node = doc.RootElement;
-				GameObject root = builder.Root(node.GetProperty("name").GetString(), ComponentTypes(node));
-				List<KeyValuePair<GameObject, JsonElement>> sets = new List<KeyValuePair<GameObject, JsonElement>>();
-				builder.AddChildren(root, node, sets);
-				foreach (KeyValuePair<GameObject, JsonElement> s in sets)
-					builder.ApplySets(root, s.Key, s.Value);
+				GameObject root = builder.Root(node.GetProperty("name").GetString());
+				builder.Describe(root, root, node, sets);
 			}
+			foreach ((GameObject root, GameObject go, JsonElement set) s in sets)
+				builder.ApplySets(s.root, s.go, s.set);
 			return builder.Finish();
 		}
 
@@ -244,7 +248,15 @@ namespace UnityEngine
 			return types.ToArray();
 		}
 
-		void AddChildren(GameObject go, JsonElement node, List<KeyValuePair<GameObject, JsonElement>> sets) {
+		/// <summary>Gives go what the node describes; its "set" entries are kept for later, with the root their "@" paths start at.</summary>
+		void Describe(GameObject go, GameObject root, JsonElement node, List<(GameObject root, GameObject go, JsonElement set)> sets) {
+			JsonElement prefab;
+			if (node.TryGetProperty("prefab", out prefab)) {
+				string file = Path.Combine(EngineSettings.ResourcesFolder, prefab.GetString() + ".prefab.json");
+				using (JsonDocument doc = JsonDocument.Parse(File.ReadAllText(file)))
+					Describe(go, go, doc.RootElement, sets);
+			}
+			foreach (Type t in ComponentTypes(node)) go.AddComponent(t);
 			JsonElement clips;
 			if (node.TryGetProperty("animations", out clips)) {
 				Animation animation = go.GetComponent<Animation>() ?? go.AddComponent<Animation>();
@@ -252,11 +264,13 @@ namespace UnityEngine
 					animation.AddClip(new AnimationClip { name = clip.GetString() }, clip.GetString());
 			}
 			JsonElement set;
-			if (node.TryGetProperty("set", out set)) sets.Add(new KeyValuePair<GameObject, JsonElement>(go, set));
+			if (node.TryGetProperty("set", out set)) sets.Add((root, go, set.Clone()));
 			JsonElement children;
-			if (!node.TryGetProperty("children", out children)) return;
-			foreach (JsonElement child in children.EnumerateArray())
-				AddChildren(Child(go, child.GetProperty("name").GetString(), ComponentTypes(child)), child, sets);
+			if (node.TryGetProperty("children", out children))
+				foreach (JsonElement child in children.EnumerateArray())
+					Describe(Child(go, child.GetProperty("name").GetString()), root, child, sets);
+			JsonElement active;
+			if (node.TryGetProperty("active", out active) && active.ValueKind == JsonValueKind.False) go.SetActive(false);
 		}
 
 		void ApplySets(GameObject root, GameObject go, JsonElement set) {
@@ -276,8 +290,11 @@ namespace UnityEngine
 			case JsonValueKind.False: return false;
 			case JsonValueKind.Number: return v.GetDouble();
 			case JsonValueKind.Object:
-				FieldInfo f = FindField(target.GetType(), member);
-				return Array.CreateInstance(f.FieldType.GetElementType(), v.GetProperty("length").GetInt32());
+				return Sequence(FindField(target.GetType(), member).FieldType, v.GetProperty("length").GetInt32(), null);
+			case JsonValueKind.Array:
+				List<object> items = new List<object>();
+				foreach (JsonElement item in v.EnumerateArray()) items.Add(Value(root, target, member, item));
+				return Sequence(FindField(target.GetType(), member).FieldType, items.Count, items);
 			case JsonValueKind.String:
 				string s = v.GetString();
 				if (s.StartsWith("@")) {
@@ -289,6 +306,19 @@ namespace UnityEngine
 				return s;
 			default: return null;
 			}
+		}
+
+		/// <summary>An array or List of that type with n elements: the given items, or nulls for the wiring.</summary>
+		static IList Sequence(Type type, int n, List<object> items) {
+			bool array = type.IsArray;
+			Type element = array ? type.GetElementType() : type.GetGenericArguments()[0];
+			IList list = array ? Array.CreateInstance(element, n) : (IList)Activator.CreateInstance(type);
+			for (int i = 0; i < n; i++) {
+				object item = items == null ? null : Convert(items[i], element);
+				if (array) list[i] = item;
+				else list.Add(item);
+			}
+			return list;
 		}
 	}
 
