@@ -38,14 +38,14 @@ public class UIGrid : MonoBehaviour
 		return string.CompareOrdinal(a.name, b.name);
 	}
 
-	List<Transform> GetChildList() {
+	/// <summary>The children to lay out, in sibling order (or by name), leaving out inactive ones when asked.</summary>
+	internal static List<Transform> ChildList(Transform t, bool hideInactive, bool byName) {
 		List<Transform> list = new List<Transform>();
-		Transform t = transform;
 		for (int i = 0; i < t.childCount; i++) {
 			Transform child = t.GetChild(i);
 			if (!hideInactive || child.gameObject.activeSelf) list.Add(child);
 		}
-		if (sortByName) list.Sort(SortByName);
+		if (byName) list.Sort(SortByName);
 		return list;
 	}
 
@@ -56,7 +56,7 @@ public class UIGrid : MonoBehaviour
 	/// <summary>Cell i goes to (x, -y) in cells, filling lines of maxPerLine along the arrangement.</summary>
 	public void Reposition() {
 		mReposition = false;
-		List<Transform> list = GetChildList();
+		List<Transform> list = ChildList(transform, hideInactive, sortByName);
 		int x = 0, y = 0;
 		foreach (Transform child in list) {
 			float z = child.localPosition.z;
@@ -87,17 +87,6 @@ public class UITable : MonoBehaviour
 		set { if (value) { mReposition = true; enabled = true; } }
 	}
 
-	List<Transform> GetChildList() {
-		List<Transform> list = new List<Transform>();
-		Transform t = transform;
-		for (int i = 0; i < t.childCount; i++) {
-			Transform child = t.GetChild(i);
-			if (!hideInactive || child.gameObject.activeSelf) list.Add(child);
-		}
-		if (sorted) list.Sort(UIGrid.SortByName);
-		return list;
-	}
-
 	void Update() {
 		if (mReposition) Reposition();
 	}
@@ -108,7 +97,7 @@ public class UITable : MonoBehaviour
 	/// </summary>
 	public void Reposition() {
 		mReposition = false;
-		List<Transform> list = GetChildList();
+		List<Transform> list = UIGrid.ChildList(transform, hideInactive, sorted);
 		int cols = columns > 0 ? columns : Mathf.Max(1, list.Count);
 		int rows = list.Count == 0 ? 0 : (list.Count + cols - 1) / cols;
 		float[] colWidth = new float[cols];

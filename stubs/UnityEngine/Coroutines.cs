@@ -103,10 +103,7 @@ namespace UnityEngine
 		}
 
 		internal static void RunNextFrame() {
-			List<Coroutine> list = s_NextFrame;
-			s_NextFrame = new List<Coroutine>();
-			foreach (Coroutine co in list)
-				if (!co.m_Stopped) Step(co);
+			Resume(ref s_NextFrame);
 		}
 
 		internal static void RunTimed() {
@@ -119,16 +116,17 @@ namespace UnityEngine
 		}
 
 		internal static void RunEndOfFrame() {
-			List<Coroutine> list = s_EndOfFrame;
-			s_EndOfFrame = new List<Coroutine>();
-			foreach (Coroutine co in list)
-				if (!co.m_Stopped) Step(co);
+			Resume(ref s_EndOfFrame);
 		}
 
 		internal static void RunFixed() {
-			if (Time.timeScale <= 0f) return;
-			List<Coroutine> list = s_Fixed;
-			s_Fixed = new List<Coroutine>();
+			if (Time.timeScale > 0f) Resume(ref s_Fixed);
+		}
+
+		// Resumes the coroutines waiting in the list; those that wait again go into a new list.
+		static void Resume(ref List<Coroutine> waiting) {
+			List<Coroutine> list = waiting;
+			waiting = new List<Coroutine>();
 			foreach (Coroutine co in list)
 				if (!co.m_Stopped) Step(co);
 		}
