@@ -37,6 +37,8 @@ public abstract class ServerTest : EngineTest
 	protected ServerTest() {
 		server = NomadsServer.GameServer.Start(0);
 		EngineSettings.ServerAddress = server.BaseAddress;
+		// A new server knows no token that an earlier test was given.
+		Authentication.instance.clearToken();
 	}
 
 	protected void signIn() {

@@ -1,0 +1,45 @@
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+/// <summary>J1, J3, J5: the logo scene, a new account through its dialogs, sign-in and the data sync.</summary>
+public class LogoTests : ServerTest
+{
+	/// <summary>The first active object of that name, as the player's tap finds it.</summary>
+	static GameObject named(string name) {
+		foreach (GameObject root in SceneManager.GetActiveScene().GetRootGameObjects())
+			foreach (Transform t in root.GetComponentsInChildren<Transform>())
+				if (t.name == name) return t.gameObject;
+		return null;
+	}
+
+	static void tap(string name) {
+		Assert.True(UICamera.Tap(named(name)), "cannot tap " + name);
+		EngineLoop.Run(1f);
+	}
+
+	[Fact]
+	public void newAccountSignsInAndGoesToTheFirstTutorial() {
+		SceneTable.Register(new List<string>());
+		Scenes.Load("logo");
+		// The start prompt appears once the logo has faded and billing has answered.
+		Assert.True(EngineLoop.RunUntil(() => named("start button") != null, 10f));
+
+		tap("screen");
+		tap("read EULA");
+		tap("button 1");
+		// "agree" stays off until the EULA is ticked as read.
+		Assert.False(named("agree").GetComponent<UIButton>().isEnabled);
+		tap("I have read the EULA");
+		tap("agree");
+		tap("button 1");
+		named("player name input").GetComponent<UIInput>().value = "Alice";
+		tap("button 1");
+
+		Assert.True(EngineLoop.RunUntil(() => Object.FindObjectOfType<DCTutorial1>() != null, 30f));
+		Assert.Equal("Alice", PlayerPostman.instance.playerData.playerName);
+		Assert.True(Authentication.instance.isAccountExist());
+		Assert.NotNull(DCIo.instance.readPersistentString("d_3"));
+	}
+}
