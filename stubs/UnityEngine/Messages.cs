@@ -10,11 +10,11 @@ namespace UnityEngine
 	internal static class Messages
 	{
 		const BindingFlags Flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
-		static readonly Dictionary<string, MethodInfo> s_Cache = new Dictionary<string, MethodInfo>();
+		static readonly Dictionary<(Type, string, Type), MethodInfo> s_Cache = new Dictionary<(Type, string, Type), MethodInfo>();
 
 		/// <summary>The method of that name declared on the type or a base type, the most derived first.</summary>
 		internal static MethodInfo Find(Type type, string name, Type argType) {
-			string key = type.FullName + "." + name + "/" + (argType == null ? "" : argType.FullName);
+			(Type, string, Type) key = (type, name, argType);
 			MethodInfo found;
 			if (s_Cache.TryGetValue(key, out found)) return found;
 			for (Type t = type; t != null && t != typeof(Object); t = t.BaseType) {
