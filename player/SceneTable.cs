@@ -6,9 +6,9 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 
-public static class SceneTable
+public static partial class SceneTable
 {
-	internal static readonly string[] Names = { "logo", "game play", "tutorial 1", "testing" };
+	internal static readonly string[] Names = { "logo", "lobby", "game play", "tutorial 1", "tutorial 2", "testing" };
 
 	static List<string> s_Inspector = new List<string>();
 
@@ -17,7 +17,9 @@ public static class SceneTable
 		s_Inspector = inspector;
 		Scenes.Register("logo", () => Finish(Logo(new SceneBuilder())));
 		Scenes.Register("game play", () => Finish(GamePlay(new SceneBuilder(), typeof(LocalGamePlayPostman))));
+		Scenes.Register("lobby", () => Finish(Lobby(new SceneBuilder())));
 		Scenes.Register("tutorial 1", () => Finish(Tutorial(new SceneBuilder(), typeof(TutorialGameplay1), typeof(DCTutorial1), 0)));
+		Scenes.Register("tutorial 2", () => Finish(Tutorial(new SceneBuilder(), typeof(TutorialGameplay2), typeof(DCTutorial2), 1)));
 		Scenes.Register("testing", () => Finish(Testing(new SceneBuilder())));
 	}
 
