@@ -6,9 +6,9 @@ using System.Text;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 
-static class Commands
+public static class Commands
 {
-	internal static void Run(string line) {
+	public static void Run(string line) {
 		int space = line.IndexOf(' ');
 		string verb = space < 0 ? line : line.Substring(0, space);
 		string rest = space < 0 ? "" : line.Substring(space + 1).Trim();

@@ -86,7 +86,7 @@ public static partial class SceneTable
 	/// <summary>A button whose click calls the method the scene gave it.</summary>
 	static GameObject Button(SceneBuilder b, GameObject parent, string name, EventDelegate.Callback onClick) {
 		GameObject button = b.Child(parent, name, typeof(UIButton), typeof(UISprite), typeof(BoxCollider));
-		EventDelegate.Set(button.GetComponent<UIButton>().onClick, onClick);
+		if (onClick != null) EventDelegate.Set(button.GetComponent<UIButton>().onClick, onClick);
 		return button;
 	}
 

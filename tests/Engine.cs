@@ -34,8 +34,18 @@ public abstract class ServerTest : EngineTest
 {
 	protected readonly NomadsServer.GameServer server;
 
-	protected ServerTest() {
-		server = NomadsServer.GameServer.Start(0);
+	protected ServerTest() : this(null) { }
+
+	/// <summary>A server whose seed is the default one with the given change (a player further on, say).</summary>
+	protected ServerTest(Action<Newtonsoft.Json.Linq.JObject> seedChange) {
+		string seed = NomadsServer.GameServer.DefaultSeedFile;
+		if (seedChange != null) {
+			Newtonsoft.Json.Linq.JObject json = Newtonsoft.Json.Linq.JObject.Parse(File.ReadAllText(seed));
+			seedChange(json);
+			seed = Path.Combine(Path.GetTempPath(), "nomads-seed-" + Guid.NewGuid().ToString("N") + ".json");
+			File.WriteAllText(seed, json.ToString());
+		}
+		server = NomadsServer.GameServer.Start(0, seed);
 		EngineSettings.ServerAddress = server.BaseAddress;
 		// A new server knows no token that an earlier test was given.
 		Authentication.instance.clearToken();

@@ -34,6 +34,12 @@ public class UIPanel : MonoBehaviour
 		set { mSortingOrder = value; }
 	}
 
+	/// <summary>The clip region as the inspector sets it: centre x, y, width, height.</summary>
+	public Vector4 baseClipRegion {
+		get { return mClipRegion; }
+		set { mClipRegion = value; }
+	}
+
 	/// <summary>How far the clip region has moved from where it was set.</summary>
 	public Vector2 clipOffset {
 		get { return mClipOffset; }
