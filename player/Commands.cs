@@ -8,7 +8,8 @@ using UnityEngine.SceneManagement;
 
 public static class Commands
 {
-	public static void Run(string line) {
+	/// <summary>Runs one command; false when it could not be done (no such object, not tappable, a bad command).</summary>
+	public static bool Run(string line) {
 		int space = line.IndexOf(' ');
 		string verb = space < 0 ? line : line.Substring(0, space);
 		string rest = space < 0 ? "" : line.Substring(space + 1).Trim();
@@ -25,10 +26,10 @@ public static class Commands
 			GameObject target = Find(rest);
 			if (target == null) Console.WriteLine("no object \"" + rest + "\"");
 			else if (!UICamera.Tap(target)) Console.WriteLine("\"" + rest + "\" cannot be tapped");
-			break;
+			else break;
+			return false;
 		case "type":
-			Type(rest);
-			break;
+			return Type(rest);
 		case "wait":
 			float seconds;
 			if (float.TryParse(rest, NumberStyles.Float, CultureInfo.InvariantCulture, out seconds)) EngineLoop.Run(seconds);
@@ -36,8 +37,9 @@ public static class Commands
 			break;
 		default:
 			Console.WriteLine("commands: show, tap <name or path>, tap (on empty space), type <name or path> <text>, wait <seconds>, quit");
-			break;
+			return false;
 		}
+		return true;
 	}
 
 	static bool Tappable(GameObject go) {
@@ -118,15 +120,16 @@ public static class Commands
 	}
 
 	/// <summary>"type &lt;name or path&gt; &lt;text&gt;": the longest leading words naming an input field.</summary>
-	static void Type(string rest) {
+	static bool Type(string rest) {
 		string[] words = rest.Split(' ');
 		for (int n = words.Length - 1; n >= 1; n--) {
 			GameObject go = Find(string.Join(" ", words, 0, n));
 			UIInput input = go == null ? null : go.GetComponent<UIInput>();
 			if (input == null) continue;
 			input.value = string.Join(" ", words, n, words.Length - n);
-			return;
+			return true;
 		}
 		Console.WriteLine("no input field in \"" + rest + "\"");
+		return false;
 	}
 }
