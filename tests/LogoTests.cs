@@ -42,4 +42,29 @@ public class LogoTests : ServerTest
 		Assert.True(Authentication.instance.isAccountExist());
 		Assert.NotNull(DCIo.instance.readPersistentString("d_3"));
 	}
+
+	/// <summary>J5 and J6: a later start signs in with the stored key (no account dialog) and goes back to the unfinished first tutorial; the reset button wipes the account.</summary>
+	[Fact]
+	public void laterStartSignsInWithTheStoredKeyAndResetWipesIt() {
+		signIn();
+		SceneTable.Register(new List<string>());
+		Scenes.Load("logo");
+		Assert.True(EngineLoop.RunUntil(() => named("start button") != null, 10f));
+		tap("screen");
+		Assert.True(EngineLoop.RunUntil(() => Object.FindObjectOfType<DCTutorial1>() != null, 30f));
+		Assert.Equal("tester", PlayerPostman.instance.playerData.playerName);
+
+		Scenes.Load("logo");
+		Assert.True(EngineLoop.RunUntil(() => named("start button") != null, 10f));
+		// The clear-battle-data button drops the downloaded dictionary; the account stays.
+		tap("clear battle data button");
+		Assert.Null(DCIo.instance.readPersistentString("d_3"));
+		Assert.True(Authentication.instance.isAccountExist());
+		tap("reset button");
+		tap("button 1");
+		Assert.False(Authentication.instance.isAccountExist());
+		// So the next tap begins a new account with the EULA.
+		tap("screen");
+		Assert.NotNull(named("read EULA"));
+	}
 }
