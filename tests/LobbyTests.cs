@@ -5,7 +5,10 @@ using Xunit;
 /// <summary>J5, J7, J8: a later start signs in with the stored key and enters the lobby: the top frame, the news, the tabs.</summary>
 public class LobbyTests : LobbyTest
 {
-	public LobbyTests() : base(seed => seed["player"]["lastStamina"] = 5) { }
+	public LobbyTests() : base(seed => {
+		seed["player"]["lastStamina"] = 5;
+		seed["newsLifetimeSeconds"] = 5;
+	}) { }
 
 	[Fact]
 	public void laterStartShowsTheNewsThenEachTabOpensItsPage() {
@@ -35,5 +38,10 @@ public class LobbyTests : LobbyTest
 			run("tap tab " + (LobbyBottomFrame.TabNames)i, "wait 2");
 			Assert.Equal(pages[i], pageName());
 		}
+
+		// A new day (the news has expired, by the device's clock): the lobby offers the news again.
+		System.Threading.Thread.Sleep(5000);
+		run("wait 2", "tap button 1", "wait 2");
+		Assert.Equal("news", pageName());
 	}
 }

@@ -139,10 +139,10 @@ namespace NomadsServer
 			return new Dictionary<string, int> { { "gem", account.Player.gem } };
 		}
 
-		/// <summary>The seed's news, good until the next midnight (UTC).</summary>
+		/// <summary>The seed's news, good until the next midnight (UTC) or for the seed's newsLifetimeSeconds.</summary>
 		object GetNews(Account account, Form form) {
 			NewsData news = new NewsData();
-			news.expired = Now.Date.AddDays(1);
+			news.expired = seed.newsLifetimeSeconds > 0 ? Now.AddSeconds(seed.newsLifetimeSeconds) : Now.Date.AddDays(1);
 			news.newMessages = account.UnreadMessages();
 			news.loginDates = account.LoginDates.Count;
 			news.news = seed.news.news;

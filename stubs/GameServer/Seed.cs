@@ -42,6 +42,8 @@ namespace NomadsServer
 		/// <summary>Players who are not accounts, offered as companions (strangers).</summary>
 		public PlayerInfoData[] companions;
 		public NewsData news;
+		/// <summary>How long news/getNews says the news is good for; 0: until the next midnight (UTC).</summary>
+		public int newsLifetimeSeconds;
 
 		public Dictionary<string, string> strings;
 		public SpecialSmeltData[] smeltGuide;
