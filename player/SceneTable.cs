@@ -108,6 +108,21 @@ public static partial class SceneTable
 		b.Set(uiController, "skillIcons", SkillIcons(b, uiController, 3));
 		b.Set(uiController, "tempFocus", b.Child(uiController.gameObject, "tempFocus", typeof(UIWidget), typeof(DCUIEventHandler)));
 		b.Set(uiController, "battlefieldFrame", b.Child(uiController.gameObject, "battlefieldFrame", typeof(UIWidget)));
+		// The top buttons (wired by the controller's Start) and the start button the redraw offer shows after "view battlefield".
+		foreach (string name in new[] { "menuButton", "chestButton", "startButton" })
+			b.Set(uiController, name, b.Child(uiController.gameObject, name, typeof(UIButton), typeof(UISprite), typeof(BoxCollider)));
+		uiController.startButton.gameObject.SetActive(false);
+		// Where the hand cards and leaders sit (the stack, four hand slots, two leaders).
+		HandSlot(b, uiController, "THide", -420);
+		for (int i = 0; i < 4; i++) HandSlot(b, uiController, "TChessman" + i, -300 + 140 * i);
+		HandSlot(b, uiController, "THero0", 300);
+		HandSlot(b, uiController, "THero1", 420);
+		// Shown only while they play: the pass tip, the phase banners and the win and lose screens.
+		foreach (string name in new[] { "passTip", "phaseBackground", "phaseCombat", "phaseCombatGlow", "phaseCombatWord", "phaseCombatWordGlow",
+			"phasePhaseWord", "phasePhaseWordGlow", "phasePlayer", "phaseEnemy" })
+			b.Set(uiController, name, Hidden(b, uiController.gameObject, name, typeof(UISprite)));
+		b.Set(uiController, "winAnimation", Banner(b, uiController.gameObject, "winAnimation", typeof(WinAnimation), "stars", "stars2"));
+		b.Set(uiController, "loseAnimation", Banner(b, uiController.gameObject, "loseAnimation", typeof(LoseAnimation)));
 		b.Root("StepController", typeof(StepController));
 
 		Battlefield bf = b.Root("Battlefield", typeof(Battlefield), typeof(UnitController), typeof(CastleController), typeof(ChestController)).GetComponent<Battlefield>();
@@ -124,6 +139,35 @@ public static partial class SceneTable
 		DCResourcePool pool = b.Root("DCResourcePool", typeof(DCResourcePool)).GetComponent<DCResourcePool>();
 		b.Set(pool, "initData", PoolData());
 		return b;
+	}
+
+	/// <summary>A child that starts inactive, for what the game shows only when it needs it.</summary>
+	static GameObject Hidden(SceneBuilder b, GameObject parent, string name, params Type[] components) {
+		GameObject go = b.Child(parent, name, components);
+		go.SetActive(false);
+		return go;
+	}
+
+	/// <summary>A marker the hand cards move to: its place is all the game reads.</summary>
+	static void HandSlot(SceneBuilder b, GamePlayUIController uiController, string name, float x) {
+		GameObject slot = b.Child(uiController.gameObject, name);
+		slot.transform.localPosition = new Vector3(x, -420);
+		b.Set(uiController, name, slot);
+	}
+
+	/// <summary>The win or lose screen: its parts (and three stars in each named star row) wait hidden until its animation shows them.</summary>
+	static GameObject Banner(SceneBuilder b, GameObject parent, string name, Type type, params string[] starRows) {
+		GameObject banner = Hidden(b, parent, name, type);
+		Component animation = banner.GetComponent(type);
+		b.Set(animation, "lightGroup", Hidden(b, banner, "lightGroup", typeof(LightAnimation)));
+		foreach (string part in new[] { "mask", "caption", "line", "backing" })
+			b.Set(animation, part, Hidden(b, banner, part, typeof(UISprite)));
+		foreach (string row in starRows) {
+			UISprite[] stars = new UISprite[3];
+			for (int i = 0; i < stars.Length; i++) stars[i] = Hidden(b, banner, row + " " + (i + 1), typeof(UISprite)).GetComponent<UISprite>();
+			b.Set(animation, row, stars);
+		}
+		return banner;
 	}
 
 	/// <summary>The skill dialog (hidden until a piece with several actions is tapped) and its icons, each taking its own taps.</summary>
