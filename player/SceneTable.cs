@@ -140,10 +140,16 @@ public static partial class SceneTable
 		return icons;
 	}
 
-	/// <summary>A scripted battle: the battle scene with its tutorial script, reading the tutorial's data source.</summary>
+	/// <summary>
+	/// A scripted battle: the battle scene with its tutorial script, reading the tutorial's data
+	/// source. The script's masks, colliders and finger are wired by the rule; its arrow carries the
+	/// fade tween that the first tutorial takes off a copy of it.
+	/// </summary>
 	static SceneBuilder Tutorial(SceneBuilder b, Type dataSource, Type tutorial, int index) {
 		GamePlay(b, dataSource);
-		b.Set(b.Root(tutorial.Name, tutorial).GetComponent(tutorial), "tutorialIndex", index);
+		GameObject script = b.Root(tutorial.Name, tutorial);
+		b.Set(script.GetComponent(tutorial), "tutorialIndex", index);
+		b.Set(script.GetComponent(tutorial), "arrow", b.Child(script, "arrow", typeof(UISprite), typeof(TweenAlpha)));
 		return b;
 	}
 

@@ -1,0 +1,129 @@
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+/// <summary>J33, J34: the two scripted battles, followed by taps as the guide asks, back to the lobby.</summary>
+public class TutorialTests : ServerTest
+{
+	GamePlayManager gm;
+	DCTutorial tutorial;
+
+	/// <summary>The first active object of that name with an enabled collider, as the player's tap finds it.</summary>
+	static GameObject tappable(string name) {
+		foreach (GameObject root in SceneManager.GetActiveScene().GetRootGameObjects())
+			foreach (Collider c in root.GetComponentsInChildren<Collider>())
+				if (c.name == name && c.enabled) return c.gameObject;
+		return null;
+	}
+
+	static bool showing(string key) {
+		foreach (GameObject root in SceneManager.GetActiveScene().GetRootGameObjects())
+			foreach (UILabel label in root.GetComponentsInChildren<UILabel>())
+				if (label.text.Contains(key)) return true;
+		return false;
+	}
+
+	static void tap(GameObject go) {
+		Assert.True(UICamera.Tap(go), "cannot tap " + (go == null ? "null" : go.name));
+		EngineLoop.Run(1f);
+	}
+
+	/// <summary>Waits for the guide to show that step, then taps its button.</summary>
+	static void next(string key) {
+		Assert.True(EngineLoop.RunUntil(() => showing(key) && tappable("button 1") != null, 60f), "no " + key);
+		tap(tappable("button 1"));
+	}
+
+	GameObject flagAt(float x, float y, GamePlayFlag.Style style) {
+		foreach (GamePlayFlag flag in gm.bf.flagFolder.GetComponentsInChildren<GamePlayFlag>())
+			if (flag.point == new Vector3(x, y) && flag.style == style) return flag.gameObject;
+		return null;
+	}
+
+	void start(string scene) {
+		signIn();
+		SceneTable.Register(new List<string>());
+		Scenes.Load(scene);
+		Assert.True(EngineLoop.RunUntil(() => showing("_step_1"), 60f));
+		gm = GamePlayManager.instance;
+		tutorial = Object.FindObjectOfType<DCTutorial>();
+	}
+
+	/// <summary>The guide's last button: the tutorial is noted as done and the lobby loads.</summary>
+	void finish(string finalKey, string index) {
+		next(finalKey);
+		Assert.True(EngineLoop.RunUntil(() => Object.FindObjectOfType<LobbyManager>() != null, 5f));
+		Assert.Null(Object.FindObjectOfType<DCTutorial>());
+		Assert.Equal(index, Nomads.DataCenter.DefaultCenter().getData("finished tutorial"));
+	}
+
+	[Fact]
+	public void firstTutorialPlaysAPieceAndPassesThenGoesToTheLobby() {
+		start("tutorial 1");
+		Assert.False(tutorial.finger.gameObject.activeSelf);
+		next("tutorial_1_step_1");
+		next("tutorial_1_step_2");
+		Assert.True(tutorial.arrow.gameObject.activeSelf);
+		Assert.True(tutorial.topMask.gameObject.activeSelf);
+		next("tutorial_1_step_3");
+		next("tutorial_1_step_4");
+		next("tutorial_1_step_5");
+		next("tutorial_1_step_6");
+
+		// Only the first hand piece may be tapped: the colliders close in round it and the finger points at it.
+		Assert.True(showing("tutorial_1_step_7"));
+		Assert.True(tutorial.finger.gameObject.activeSelf);
+		Assert.True(tutorial.leftCollider.gameObject.activeSelf);
+		Chessman piece = gm.hero.hand[0];
+		tap(piece.gameObject);
+		Assert.True(showing("tutorial_1_step_8"));
+		tap(flagAt(1, 3, GamePlayFlag.Style.Enable));
+		Assert.True(showing("tutorial_1_step_9"));
+		tap(flagAt(1, 3, GamePlayFlag.Style.Confirm));
+		Assert.Equal(piece, gm.bf.unitController.getChessman(new Vector3(1, 3)));
+		Assert.False(tutorial.finger.gameObject.activeSelf);
+
+		next("tutorial_1_step_10");
+		Assert.True(showing("tutorial_wait_pass"));
+		tap(gm.uiController.passButton);
+		// The dungeon's turn and the battle explain themselves, then the hero's second turn.
+		next("tutorial_1_step_11");
+		next("tutorial_1_step_12");
+		next("tutorial_1_step_13");
+		next("tutorial_1_step_14");
+		Assert.Equal(2, gm.currentTurnNumber);
+		finish("tutorial_1_step_final", "0");
+	}
+
+	[Fact]
+	public void secondTutorialUsesTheLeaderSkillAndASacrificeThenGoesToTheLobby() {
+		start("tutorial 2");
+		for (int step = 1; step <= 5; step++) next("tutorial_2_step_" + step);
+
+		// The leader with sp 3 opens its skills; the second icon holds the one aimed at (3,3).
+		tap(gm.hero.leader[1].gameObject);
+		Assert.True(showing("tutorial_2_step_7"));
+		tap(gm.uiController.skillIcons[1].gameObject);
+		tap(flagAt(3, 3, GamePlayFlag.Style.Enable));
+		tap(flagAt(3, 3, GamePlayFlag.Style.Confirm));
+		Assert.True(EngineLoop.RunUntil(() => gm.bf.unitController.getChessman(new Vector3(3, 3)) == null, 5f));
+
+		// A hand piece goes onto the castle at (2,3) in exchange for the piece at (1,3).
+		next("tutorial_2_step_10");
+		Chessman piece = gm.hero.hand[0];
+		Chessman oblation = gm.bf.unitController.getChessman(new Vector3(1, 3));
+		tap(piece.gameObject);
+		tap(flagAt(1, 3, GamePlayFlag.Style.Sacrifice));
+		Assert.True(showing("tutorial_2_step_13"));
+		tap(flagAt(2, 3, GamePlayFlag.Style.Enable));
+		tap(flagAt(2, 3, GamePlayFlag.Style.Confirm));
+		Assert.True(EngineLoop.RunUntil(() => showing("tutorial_wait_pass"), 10f));
+		Assert.Equal(piece, gm.bf.unitController.getChessman(new Vector3(2, 3)));
+		Assert.False(oblation.inBattle);
+
+		tap(gm.uiController.passButton);
+		next("tutorial_2_step_15");
+		finish("tutorial_2_final", "1");
+	}
+}
