@@ -1,7 +1,10 @@
 // Part of the NGUI stand-in: EventDelegate, NGUI's callback entry kept in lists such as
 // UIButton.onClick, UIToggle.onChange, UIInput.onChange/onSubmit and UITweener.onFinished.
-// An entry wraps a `void()` callback and may be one-shot (dropped from its list after it runs).
+// An entry wraps a `void()` callback, or (as a scene or prefab sets it) a script and the name of
+// its method, and may be one-shot (dropped from its list after it runs).
+using System;
 using System.Collections.Generic;
+using UnityEngine;
 
 public class EventDelegate
 {
@@ -12,20 +15,33 @@ public class EventDelegate
 	/// <summary>Dropped from its list the first time the list is executed.</summary>
 	public bool oneShot;
 
+	// The method is looked up on the script when the entry runs, so a copy of the object (which
+	// points at the copy of the script) calls its own.
+	MonoBehaviour mTarget;
+	string mMethodName;
+
 	public EventDelegate(Callback call) {
 		mCallback = call;
 	}
 
+	public EventDelegate(MonoBehaviour target, string methodName) {
+		mTarget = target;
+		mMethodName = methodName;
+	}
+
 	/// <summary>Runs the callback; false when there is none.</summary>
 	public bool Execute() {
-		if (mCallback == null) return false;
-		mCallback();
+		Callback call = mCallback;
+		if (call == null && mTarget != null) call = (Callback)Delegate.CreateDelegate(typeof(Callback), mTarget, mMethodName);
+		if (call == null) return false;
+		call();
 		return true;
 	}
 
 	/// <summary>Forgets the callback; the entry stays in its list but does nothing.</summary>
 	public void Clear() {
 		mCallback = null;
+		mTarget = null;
 	}
 
 	bool Holds(Callback call) {

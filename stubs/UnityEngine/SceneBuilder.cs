@@ -221,7 +221,8 @@ namespace UnityEngine
 		/// given more by its own entries. A value is a number, text or true/false; {"length": n}
 		/// for an array or list of n elements wired by the rule; [values] for an array or list of
 		/// those values; "@path" for the object at that path below the prefab's root ("@" for the
-		/// root); "res:path" for a Resources asset.
+		/// root); "res:path" for a Resources asset; {"target": "@path", "method": name} for an
+		/// event entry (a button's onClick) calling that method of the first script there that has it.
 		/// </summary>
 		internal static GameObject BuildPrefab(string json) {
 			SceneBuilder builder = new SceneBuilder(true);
@@ -290,6 +291,9 @@ namespace UnityEngine
 			case JsonValueKind.False: return false;
 			case JsonValueKind.Number: return v.GetDouble();
 			case JsonValueKind.Object:
+				JsonElement method;
+				if (v.TryGetProperty("method", out method))
+					return Call(FindField(target.GetType(), member).FieldType, (GameObject)Value(root, target, member, v.GetProperty("target")), method.GetString());
 				return Sequence(FindField(target.GetType(), member).FieldType, v.GetProperty("length").GetInt32(), null);
 			case JsonValueKind.Array:
 				List<object> items = new List<object>();
@@ -306,6 +310,14 @@ namespace UnityEngine
 				return s;
 			default: return null;
 			}
+		}
+
+		/// <summary>An entry of the list's element type (NGUI's EventDelegate) made from a script and its method's name.</summary>
+		static object Call(Type listType, GameObject go, string method) {
+			Type element = listType.IsArray ? listType.GetElementType() : listType.GetGenericArguments()[0];
+			foreach (MonoBehaviour script in go.GetComponents<MonoBehaviour>())
+				if (script.GetType().GetMethod(method, Type.EmptyTypes) != null) return Activator.CreateInstance(element, script, method);
+			throw new ArgumentException("No script on " + go.name + " has a method " + method);
 		}
 
 		/// <summary>An array or List of that type with n elements: the given items, or nulls for the wiring.</summary>
