@@ -49,7 +49,7 @@ public static class Commands
 
 	/// <summary>
 	/// The active objects under go, indented; an object is listed when it or something below it
-	/// shows a text or can be tapped. Something that can be tapped shows where it is on screen.
+	/// shows a text or a sprite (by its name, in brackets) or can be tapped. Something that can be tapped shows where it is on screen.
 	/// Siblings of one name are told apart as name#1, name#2...
 	/// </summary>
 	static List<string> Show(GameObject go, string name, int depth) {
@@ -62,10 +62,13 @@ public static class Commands
 		}
 		UILabel label = go.GetComponent<UILabel>();
 		string text = label != null && label.enabled && !string.IsNullOrEmpty(label.text) ? label.text : null;
+		UISprite sprite = go.GetComponent<UISprite>();
+		string art = sprite != null && sprite.enabled && !string.IsNullOrEmpty(sprite.spriteName) ? sprite.spriteName : null;
 		bool tap = Tappable(go);
-		if (text == null && !tap && below.Count == 0) return lines;
+		if (text == null && art == null && !tap && below.Count == 0) return lines;
 		StringBuilder sb = new StringBuilder(new string(' ', depth * 2)).Append(name);
 		if (text != null) sb.Append(" \"").Append(text.Replace("\n", "\\n")).Append('"');
+		if (art != null) sb.Append(" (").Append(art).Append(')');
 		if (tap) {
 			Vector3 p = go.transform.position;
 			sb.Append(" [tap] at ").Append(Mathf.RoundToInt(p.x)).Append(',').Append(Mathf.RoundToInt(p.y));

@@ -1,6 +1,6 @@
 // The start of the game: it does Unity's part. It builds a scene from the scene table, runs frames
 // in simulated time, and reads commands from standard input, one a line:
-//   show                         the active objects with their label texts; [tap] marks what can be tapped
+//   show                         the active objects with their label texts and sprite names; [tap] marks what can be tapped
 //   tap <name or path>           taps an object (a name, or a path of names from a root: "a/b/c";
 //                                same-named siblings are name#1, name#2 as show lists them)
 //   tap                          taps empty space

@@ -41,10 +41,14 @@ public class TutorialTests : ServerTest
 		return null;
 	}
 
+	/// <summary>The account's first start after it was made: the logo signs in (the lobby needs the player's data) and sends it to the first tutorial.</summary>
 	void start(string scene) {
 		signIn();
 		SceneTable.Register(new List<string>());
-		Scenes.Load(scene);
+		Scenes.Load("logo");
+		Assert.True(EngineLoop.RunUntil(() => tappable("screen") != null && Object.FindObjectOfType<LogoManager>().startButton.gameObject.activeSelf, 10f));
+		tap(tappable("screen"));
+		if (scene != "tutorial 1") Scenes.Load(scene);
 		Assert.True(EngineLoop.RunUntil(() => showing("_step_1"), 60f));
 		gm = GamePlayManager.instance;
 		tutorial = Object.FindObjectOfType<DCTutorial>();
@@ -81,7 +85,7 @@ public class TutorialTests : ServerTest
 		tap(flagAt(1, 3, GamePlayFlag.Style.Enable));
 		Assert.True(showing("tutorial_1_step_9"));
 		tap(flagAt(1, 3, GamePlayFlag.Style.Confirm));
-		Assert.Equal(piece, gm.bf.unitController.getChessman(new Vector3(1, 3)));
+		Assert.True(EngineLoop.RunUntil(() => gm.bf.unitController.getChessman(new Vector3(1, 3)) == piece, 5f));
 		Assert.False(tutorial.finger.gameObject.activeSelf);
 
 		next("tutorial_1_step_10");
@@ -94,6 +98,16 @@ public class TutorialTests : ServerTest
 		next("tutorial_1_step_14");
 		Assert.Equal(2, gm.currentTurnNumber);
 		finish("tutorial_1_step_final", "0");
+
+		// J32: the lobby's tutorial menu reports the step; the server's reward reaches the top frame.
+		Assert.True(EngineLoop.RunUntil(() => showing("tutorial_msg_finish"), 10f));
+		LobbyManager lm = LobbyManager.instance;
+		Assert.Equal("5,500", lm.topFrame.coinLabel.text);
+		Assert.Equal("55", lm.topFrame.gemLabel.text);
+		// The menu lists the five steps, the last first: the first is cleared, the second is next.
+		MidTutorialButton[] rows = lm.getPage("tutorial menu").GetComponentsInChildren<MidTutorialButton>();
+		Assert.Equal("mission clear", rows[4].stateIcon.spriteName);
+		Assert.Equal("mission new", rows[3].stateIcon.spriteName);
 	}
 
 	[Fact]
