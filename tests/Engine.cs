@@ -15,8 +15,16 @@ public abstract class EngineTest : IDisposable
 
 	protected EngineTest() {
 		EngineLoop.Reset();
+		forgetSingletons();
 		dataFolder = Path.Combine(Path.GetTempPath(), "nomads-test-" + Guid.NewGuid().ToString("N"));
 		EngineSettings.DataFolder = dataFolder;
+	}
+
+	/// <summary>As a new start of the program: the game's singletons (a static field of its own type) are made again when next asked for.</summary>
+	static void forgetSingletons() {
+		foreach (Type t in typeof(LobbyManager).Assembly.GetTypes())
+			foreach (System.Reflection.FieldInfo f in t.GetFields(System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Static))
+				if (f.FieldType == t && !f.IsInitOnly && !f.IsLiteral) f.SetValue(null, null);
 	}
 
 	public virtual void Dispose() {

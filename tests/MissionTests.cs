@@ -1,34 +1,18 @@
 using System;
 using System.Collections.Generic;
-using System.Reflection;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// A lobby test that starts, and leaves the next test, as a new process would: without the game's
-/// static state that outlives scenes (the mission type shown, the news and other caches).
-/// The seed's welcome message is left out, so the news leads to the missions page.
+/// A lobby test for missions. The seed's welcome message is left out, so the news leads to the missions page.
 /// </summary>
 public abstract class MissionTest : LobbyTest
 {
 	protected MissionTest(Action<JObject> seedChange) : base(seed => {
 		seed["messages"] = new JArray();
 		seedChange(seed);
-	}) {
-		forgetStatics();
-	}
-
-	public override void Dispose() {
-		base.Dispose();
-		forgetStatics();
-	}
-
-	static void forgetStatics() {
-		foreach (Type t in new[] { typeof(Nomads.DataCenter), typeof(NewsPostman), typeof(MissionPostman), typeof(RelationshipPostman) })
-			foreach (FieldInfo f in t.GetFields(BindingFlags.NonPublic | BindingFlags.Static))
-				if (f.FieldType == t) f.SetValue(null, null);
-	}
+	}) { }
 
 	/// <summary>Signs in, closes the news and is on the missions page.</summary>
 	protected LobbyManager enterMissions() {
