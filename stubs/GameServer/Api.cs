@@ -18,6 +18,8 @@ namespace NomadsServer
 		readonly Dictionary<string, Account> accountsByKey = new Dictionary<string, Account>();
 		readonly Dictionary<string, Session> sessions = new Dictionary<string, Session>();
 		readonly Dictionary<string, Battle> battles = new Dictionary<string, Battle>();
+		/// <summary>Google Play orders whose gems were given.</summary>
+		readonly HashSet<string> validatedOrders = new HashSet<string>();
 		int nextDisplayId = 100001;
 		int messageCount;
 		int battleCount;

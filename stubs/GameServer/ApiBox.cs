@@ -147,10 +147,27 @@ namespace NomadsServer
 			return account.Box;
 		}
 
-		/// <summary>No store is rebuilt: as with the unpaid store, no purchase is valid (the
-		/// client drops it as "PurchaseInvalid").</summary>
+		/// <summary>A purchase of one of seed.products in the app's package gives its gems once; an
+		/// order validated before answers 120204, which the client takes as valid. No Google key is
+		/// held here, so the signature is not checked by key: the receipt (originalJson) must name the
+		/// order, package, product and payload sent, else the signature counts as failed.</summary>
 		object ValidateGooglePlay(Account account, Form form) {
-			throw ApiError.Of(StorePostman.ErrorCode.ValidateGoogleSignatureFail, "The purchase is not valid.");
+			if (form.Text("packageName") != seed.packageName)
+				throw ApiError.Of(StorePostman.ErrorCode.ValidateGooglePackageName, "Not this app's package.");
+			int gems;
+			if (!seed.products.TryGetValue(form.Text("productId"), out gems))
+				throw ApiError.Of(StorePostman.ErrorCode.ValidateGoogleIncorrectPID, "No such product.");
+			Dictionary<string, object> receipt = null;
+			try {
+				receipt = Json.Read<Dictionary<string, object>>(form.Text("originalJson"));
+			} catch (Exception) { }
+			string[] fields = { "orderId", "packageName", "productId", "developerPayload" };
+			if (receipt == null || form.Text("signature").Length == 0 || !fields.All(f => receipt.ContainsKey(f) && receipt[f] as string == form.Text(f)))
+				throw ApiError.Of(StorePostman.ErrorCode.ValidateGoogleSignatureFail, "The receipt does not match the purchase.");
+			if (!validatedOrders.Add(form.Text("orderId")))
+				throw ApiError.Of(StorePostman.ErrorCode.ValidateGoogleReceiptUsed, "The receipt was used already.");
+			account.Player.gem += gems;
+			return new Dictionary<string, int> { { "gem", account.Player.gem } };
 		}
 	}
 }

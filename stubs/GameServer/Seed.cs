@@ -36,6 +36,9 @@ namespace NomadsServer
 		public string[] smeltResults;
 
 		public Dictionary<string, GiftCode> giftCodes;
+		/// <summary>The app's package on Google Play, and the gems each of its products gives.</summary>
+		public string packageName;
+		public Dictionary<string, int> products;
 		public PlayerMissionData missions;
 		/// <summary>Key "missionType/groupId/missionId".</summary>
 		public Dictionary<string, DungeonSeed> dungeons;

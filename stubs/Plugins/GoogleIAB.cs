@@ -1,7 +1,8 @@
 // Stands in for the Google in-app billing plugin's calls and events (GoogleIAB, GoogleIABManager).
 // Billing is a store service and is not rebuilt: this is an unpaid store. init reports billing
 // supported, queryInventory reports the asked SKUs with no purchase, purchaseProduct fails and
-// consumeProduct fails. Nothing here reports a purchase as paid.
+// consumeProduct fails. Nothing the game calls reports a purchase as paid: only a test's own call
+// (ReportPurchase) does, and that purchase is then owned until consumed.
 //
 // As on a device, the answers arrive later, not inside the call: they are delivered in the next
 // Update of a hidden GoogleIABManager object (kept across scene loads). The logo scene holds both
@@ -40,10 +41,40 @@ public static class GoogleIAB
 			"Store service unavailable: " + sku + " cannot be bought here", GoogleIABManager.ServiceUnavailable));
 	}
 
-	/// <summary>Answers with consumePurchaseFailedEvent: nothing was bought, so nothing is consumed.</summary>
+	/// <summary>Consumes an owned purchase of the SKU (consumePurchaseSucceededEvent); with none,
+	/// consumePurchaseFailedEvent: nothing was bought, so nothing is consumed.</summary>
 	public static void consumeProduct(string sku) {
+		GooglePurchase owned = s_Owned.Find(p => p.productId == sku);
+		if (owned != null) {
+			s_Owned.Remove(owned);
+			GoogleIABManager.Later(() => GoogleIABManager.RaiseConsumePurchaseSucceeded(owned));
+			return;
+		}
 		GoogleIABManager.Later(() => GoogleIABManager.RaiseConsumePurchaseFailed(
 			"Store service unavailable: no purchase of " + sku + " to consume"));
+	}
+
+	static readonly List<GooglePurchase> s_Owned = new List<GooglePurchase>();
+	static int s_Orders;
+
+	/// <summary>
+	/// For a test's own call only (the game never calls it): the store reports a paid purchase of
+	/// the SKU with the payload (purchaseSucceededEvent), owned until consumed. The package is the
+	/// SKU less its last part; the receipt (originalJson) holds the purchase's fields, as Google's
+	/// does; with no Google key here the signature is a plain marker.
+	/// </summary>
+	public static GooglePurchase ReportPurchase(string sku, string developerPayload) {
+		GooglePurchase purchase = new GooglePurchase {
+			packageName = sku.Substring(0, Math.Max(0, sku.LastIndexOf('.'))), productId = sku,
+			orderId = "GPA.0000-" + (++s_Orders), developerPayload = developerPayload,
+			purchaseState = GooglePurchase.GooglePurchaseState.Purchased, signature = "unsigned",
+		};
+		purchase.originalJson = System.Text.Json.JsonSerializer.Serialize(new {
+			purchase.orderId, purchase.packageName, purchase.productId, purchaseState = 0, purchase.developerPayload,
+		});
+		s_Owned.Add(purchase);
+		GoogleIABManager.Later(() => GoogleIABManager.RaisePurchaseSucceeded(purchase));
+		return purchase;
 	}
 }
 
@@ -53,7 +84,7 @@ public class GoogleIABManager : MonoBehaviour
 	/// <summary>The purchase-failed response for "service unavailable", as ImpAndroidGemStore reads it.</summary>
 	internal const int ServiceUnavailable = 2;
 
-#pragma warning disable 0067 // declared for the subscribers; an unpaid store never raises them
+#pragma warning disable 0067 // declared for the subscribers; the store never raises some of them
 	public static event Action billingSupportedEvent;
 	public static event Action<string> billingNotSupportedEvent;
 	public static event Action<List<GooglePurchase>, List<GoogleSkuInfo>> queryInventorySucceededEvent;
@@ -109,6 +140,14 @@ public class GoogleIABManager : MonoBehaviour
 
 	internal static void RaisePurchaseFailed(string error, int response) {
 		if (purchaseFailedEvent != null) purchaseFailedEvent(error, response);
+	}
+
+	internal static void RaisePurchaseSucceeded(GooglePurchase purchase) {
+		if (purchaseSucceededEvent != null) purchaseSucceededEvent(purchase);
+	}
+
+	internal static void RaiseConsumePurchaseSucceeded(GooglePurchase purchase) {
+		if (consumePurchaseSucceededEvent != null) consumePurchaseSucceededEvent(purchase);
 	}
 
 	internal static void RaiseConsumePurchaseFailed(string error) {
