@@ -1,0 +1,181 @@
+using System;
+using System.Reflection;
+using System.Text.RegularExpressions;
+using Newtonsoft.Json.Linq;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+/// <summary>
+/// A lobby test that starts, and leaves, as a new run of the program does: the game's postmen keep
+/// the player, the inbox, the friends, the news and the poke boards in statics, which one test
+/// process shares.
+/// </summary>
+public abstract class FreshLobbyTest : LobbyTest
+{
+	/// <summary>The OK of the connection dialog, which may sit over another dialog with a "button 1".</summary>
+	protected const string ConnectionOK = "UI Root/dialog controller/connection/dialog/buttons/button 1";
+
+	protected FreshLobbyTest(Action<JObject> seedChange) : base(seedChange) {
+		forgetCaches();
+	}
+
+	public override void Dispose() {
+		base.Dispose();
+		forgetCaches();
+	}
+
+	protected static void forgetCaches() {
+		foreach (Type postman in new[] { typeof(PlayerPostman), typeof(MessagePostman), typeof(RelationshipPostman), typeof(NewsPostman), typeof(PokePostman) })
+			postman.GetField("mInstance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+	}
+
+	/// <summary>Into the lobby, past the news and the prompt for unread messages (to the inbox).</summary>
+	protected LobbyManager enter() {
+		LobbyManager lm = enterLobby();
+		run("tap button 1", "wait 2");
+		if (pageName() == "news") run("tap button 1", "wait 2");
+		return lm;
+	}
+
+	/// <summary>An active label shows this text.</summary>
+	protected static bool showing(string text) {
+		foreach (GameObject root in SceneManager.GetActiveScene().GetRootGameObjects())
+			foreach (UILabel label in root.GetComponentsInChildren<UILabel>())
+				if (label.text.Contains(text)) return true;
+		return false;
+	}
+
+	/// <summary>The list row (its name) whose label shows this text.</summary>
+	protected static string row(string text) {
+		foreach (UILabel label in LobbyManager.instance.getCurrentPage().GetComponentsInChildren<UILabel>())
+			if (label.text == text) return label.transform.parent.name;
+		return null;
+	}
+
+	protected static string gem() {
+		return LobbyManager.instance.topFrame.gemLabel.text;
+	}
+}
+
+/// <summary>J23-J25, J28-J31 and J4: friends, the inbox, and the system page's rows.</summary>
+public class SocialTests : FreshLobbyTest
+{
+	const string FriendRequest = "{\"_id\":\"req1\",\"template\":\"RequestFriend\",\"subject\":\"Friend request from {player}\","
+		+ "\"message\":\"{player} asks. {num}/{max}\",\"sendFrom\":{\"displayId\":200001,\"playerName\":\"Traveller\",\"rank\":5,\"supportLeader\":[\"hero_2\"]}}";
+
+	public SocialTests() : base(seed => {
+		((JArray)seed["messages"]).Add(JObject.Parse(FriendRequest));
+		seed["settings"]["communityEnabled"] = true;
+	}) { }
+
+	[Fact]
+	public void theHubInvitesAFriendByDisplayId() {
+		enter();
+		run("tap tab Friends", "wait 2");
+		Assert.Equal("mid social", pageName());
+		Assert.NotNull(row("0/20"));
+		run("tap row 2", "wait 1", "type friend id input 999999", "tap button 1", "wait 2");
+		Assert.True(showing("dialog_msg_invite_target_not_found"));
+		run("tap " + ConnectionOK, "wait 1", "type friend id input 200001", "tap button 1", "wait 2");
+		Assert.True(showing("dialog_msg_invite_ok"));
+	}
+
+	[Fact]
+	public void aFriendIsListedThenRemoved() {
+		enter();
+		bool done = false;
+		RelationshipPostman.instance.confirmFriendRequest("req1", () => done = true, (e, c, m) => Assert.Fail(c));
+		Assert.True(EngineLoop.RunUntil(() => done, 5f));
+		run("tap tab Friends", "wait 2", "tap row 1", "wait 2");
+		Assert.Equal("friends", pageName());
+		Assert.NotNull(row("Traveller"));
+		run("tap row 0", "wait 1", "tap button 1", "wait 1", "tap button 1", "wait 2");
+		Assert.True(showing("dialog_msg_no_friend"));
+	}
+
+	[Fact]
+	public void theInboxGivesTheGiftAcceptsTheFriendAndDeletes() {
+		enter();
+		Assert.Equal("messages", pageName());
+		run("tap " + row("Welcome"), "wait 2");
+		Assert.Equal("55", gem());
+		Assert.Equal("5,100", LobbyManager.instance.topFrame.coinLabel.text);
+		run("tap button 2", "wait 1", "tap " + row("Friend request from Traveller"), "wait 2");
+		Assert.True(showing("Traveller asks. 0/20"));
+		run("tap button 1", "wait 2");
+		Assert.True(showing("dialog_msg_accept_friend_request_ok"));
+		run("tap button 1", "wait 2");
+		Assert.Null(row("Friend request from Traveller"));
+		run("tap " + row("Welcome"), "wait 1", "tap button 1", "wait 1", "tap button 1", "wait 2");
+		Assert.True(showing("dialog_msg_no_message"));
+		run("tap button 1", "wait 2", "tap row 1", "wait 2");
+		Assert.NotNull(row("Traveller"));
+	}
+
+	[Fact]
+	public void aNameWithASlashIsRefused() {
+		LobbyManager lm = enter();
+		run("tap tab Preference", "wait 2", "tap row 2", "wait 1", "type player name input a/b", "tap button 1", "wait 1");
+		Assert.True(showing("dialog_msg_invalid_player_name"));
+		run("tap button 1", "wait 1", "type player name input Bob", "tap button 1", "wait 2");
+		Assert.Equal("Bob", lm.topFrame.playerNameLabel.text);
+	}
+
+	/// <summary>J29 then J4: the code comes as a message; a new data folder (another device) takes the account with it.</summary>
+	[Fact]
+	public void aTransferCodeFromTheInboxMovesTheAccountToAnotherDevice() {
+		enter();
+		int displayId = PlayerPostman.instance.getDisplayId();
+		run("tap tab Preference", "wait 2", "tap row 3", "wait 1", "tap button 1", "wait 2", "tap button 1", "wait 3");
+		Assert.Equal("messages", pageName());
+		run("tap " + row("Transfer code"), "wait 2");
+		UILabel text = LobbyManager.instance.dialogController.GetComponentInChildren<DialogLarge>().descriptionLargeLabel;
+		string code = Regex.Match(text.text, "Transfer code: (\\w+)").Groups[1].Value;
+
+		EngineLoop.Reset();
+		EngineSettings.DataFolder = System.IO.Path.Combine(dataFolder, "device 2");
+		Authentication.instance.clearToken();
+		forgetCaches();
+		Scenes.Load("logo");
+		Assert.True(EngineLoop.RunUntil(() => UnityEngine.Object.FindObjectOfType<LogoManager>().startButton.gameObject.activeSelf, 10f));
+		run("tap screen", "wait 1", "tap I have read the EULA", "tap agree", "wait 1", "tap button 2", "wait 1",
+			"type display id input " + PlayerData.getDisplayId(displayId), "type transfer code input WRONG", "tap button 1", "wait 2");
+		Assert.True(showing("msg_transfer_fail"));
+		run("tap " + ConnectionOK, "wait 1", "type transfer code input " + code, "tap button 1");
+		Assert.True(EngineLoop.RunUntil(() => LobbyManager.instance != null && LobbyManager.instance.getCurrentPage() != null, 30f));
+		Assert.Equal(displayId, PlayerPostman.instance.getDisplayId());
+		Assert.Equal("tester", LobbyManager.instance.topFrame.playerNameLabel.text);
+	}
+
+	[Fact]
+	public void giftCodesGiveOnceAndNotWhenExpired() {
+		enter();
+		run("tap tab Preference", "wait 2", "tap row 4", "wait 1", "type gift code input gift100");
+		Assert.True(showing("GIFT100"));
+		run("tap button 1", "wait 2");
+		Assert.True(showing("gift_code_gem"));
+		run("tap button 1", "wait 2");
+		Assert.Equal("60", gem());
+		run("tap " + ConnectionOK, "wait 1", "tap row 4", "wait 1", "type gift code input GIFT100", "tap button 1", "wait 2");
+		Assert.True(showing("dialog_msg_gift_code_used"));
+		run("tap " + ConnectionOK, "wait 1", "tap row 4", "wait 1", "type gift code input OLDGIFT", "tap button 1", "wait 2");
+		Assert.True(showing("dialog_msg_gift_code_expire"));
+	}
+
+	[Fact]
+	public void preferencesCreditsAndTheCommunityLink() {
+		enter();
+		run("tap tab Preference", "wait 2", "tap row 5", "wait 1", "tap music", "tap sound", "tap team reminder");
+		Assert.False(DCAudioController.enableMusic);
+		Assert.Equal(0f, NGUITools.soundVolume);
+		Assert.Equal(0, PlayerPrefs.GetInt("enable team remind", 1));
+		run("tap music", "tap button 1", "wait 1", "tap row 0", "wait 1");
+		Assert.Equal("http://m.gamer.com.tw/forum/B.php?bsn=25664&nl=1", EtceteraAndroid.webViewUrls[EtceteraAndroid.webViewUrls.Count - 1]);
+		run("tap row 1", "wait 1");
+		Assert.True(showing("dialog_ttl_support"));
+		run("tap button 1", "wait 1");
+		for (int i = 0; i < 10; i++) run("tap hidden button");
+		Assert.True(showing("Harbor Studio"));
+	}
+}
