@@ -21,10 +21,18 @@ public abstract class EngineTest : IDisposable
 	}
 
 	/// <summary>As a new start of the program: the game's singletons (a static field of its own type) are made again when next asked for.</summary>
-	static void forgetSingletons() {
+	protected static void forgetSingletons() {
 		foreach (Type t in typeof(LobbyManager).Assembly.GetTypes())
 			foreach (System.Reflection.FieldInfo f in t.GetFields(System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Static))
 				if (f.FieldType == t && !f.IsInitOnly && !f.IsLiteral) f.SetValue(null, null);
+	}
+
+	/// <summary>Whether an active label shows the text.</summary>
+	protected static bool showing(string text) {
+		foreach (GameObject root in UnityEngine.SceneManagement.SceneManager.GetActiveScene().GetRootGameObjects())
+			foreach (UILabel label in root.GetComponentsInChildren<UILabel>())
+				if (label.gameObject.activeInHierarchy && label.text != null && label.text.Contains(text)) return true;
+		return false;
 	}
 
 	public virtual void Dispose() {

@@ -39,6 +39,9 @@ public abstract class LobbyTest : ServerTest
 		}
 	}
 
+	/// <summary>The OK of the connection dialog, which may sit over another dialog with a "button 1".</summary>
+	protected const string ConnectionOK = "UI Root/dialog controller/connection/dialog/buttons/button 1";
+
 	protected static string pageName() {
 		return LobbyManager.instance.getCurrentPage().getPageName();
 	}

@@ -26,13 +26,6 @@ public abstract class MissionTest : LobbyTest
 		return LobbyManager.instance.getPage(page).GetComponentsInChildren<LobbyMissionButton>();
 	}
 
-	/// <summary>Whether an active label shows the text.</summary>
-	protected static bool shows(string text) {
-		foreach (GameObject root in UnityEngine.SceneManagement.SceneManager.GetActiveScene().GetRootGameObjects())
-			foreach (UILabel label in root.GetComponentsInChildren<UILabel>())
-				if (label.gameObject.activeInHierarchy && label.text != null && label.text.Contains(text)) return true;
-		return false;
-	}
 }
 
 /// <summary>
@@ -61,7 +54,7 @@ public class MissionTests : MissionTest
 	static GamePlayManager startBattle() {
 		run("tap mainButton");
 		GamePlayManager gm = null;
-		Assert.True(EngineLoop.RunUntil(() => (gm = GamePlayManager.instance) != null && shows("bf_redraw_title"), 20f), "no battle");
+		Assert.True(EngineLoop.RunUntil(() => (gm = GamePlayManager.instance) != null && showing("bf_redraw_title"), 20f), "no battle");
 		return gm;
 	}
 
@@ -87,7 +80,7 @@ public class MissionTests : MissionTest
 		Assert.Equal(FilterData.CompanionSorting.Stranger, FilterData.readSorting("sort companion", FilterData.CompanionSorting.Friend));
 		run("tap row 0", "wait 2", "tap button 1", "wait 2");
 		Assert.Equal("team confirm", pageName());
-		Assert.True(shows("keeper_stranger_warn\nThe watchtower archer sees far."));
+		Assert.True(showing("keeper_stranger_warn\nThe watchtower archer sees far."));
 
 		// The second team, then start: the server selects it and builds the battle from it and the support leader.
 		run("tap team 2");
@@ -165,15 +158,15 @@ public class MissionTests : MissionTest
 		// The stranger of a finished battle, as the verify page hands it on.
 		lm.changePage(lm.getPage("ask friend"), new Dictionary<string, object> { { "stranger", candidates.strangers[0] } });
 		run("wait 2", "tap button 1", "wait 2");
-		Assert.True(shows("dialog_msg_invite_ok"));
-		run("tap UI Root/dialog controller/connection/dialog/buttons/button 1", "wait 3");
+		Assert.True(showing("dialog_msg_invite_ok"));
+		run("tap " + ConnectionOK, "wait 3");
 		Assert.Equal("missions", pageName());
 
 		// A stranger the server no longer knows: its code 60302 and the page's message for it.
 		PlayerInfoData gone = new PlayerInfoData { displayId = 999, playerName = "Gone", supportLeader = new[] { "hero_2" } };
 		lm.changePage(lm.getPage("ask friend"), new Dictionary<string, object> { { "stranger", gone } });
 		run("wait 2", "tap button 1", "wait 2");
-		Assert.True(shows("dialog_msg_invite_target_not_found"));
+		Assert.True(showing("dialog_msg_invite_target_not_found"));
 	}
 }
 
@@ -199,7 +192,7 @@ public class MissionCheckTests : MissionTest
 		PageMissions missions = (PageMissions)lm.getPage("missions");
 		// Row 0 is the group for rank 5.
 		run("tap row 0", "wait 1");
-		Assert.True(shows("dialog_msg_not_enough_rank"));
+		Assert.True(showing("dialog_msg_not_enough_rank"));
 		run("tap button 1", "wait 1");
 		Assert.Equal("btn_switch_special", missions.nextMissionLabel.text);
 		run("tap nextMissionButton", "wait 3");
@@ -211,11 +204,11 @@ public class MissionCheckTests : MissionTest
 		Assert.False(rows("sub missions")[0].isEnabled);
 		Assert.False(rows("sub missions")[1].isEnabled);
 		run("tap row 1", "wait 1");
-		Assert.True(shows("dialog_msg_not_enough_max_stamina"));
+		Assert.True(showing("dialog_msg_not_enough_max_stamina"));
 		run("tap button 1", "wait 1");
 		// The other one offers a recharge for gems.
 		run("tap row 0", "wait 1");
-		Assert.True(shows("dialog_msg_confirm_recharge_stamina"));
+		Assert.True(showing("dialog_msg_confirm_recharge_stamina"));
 		Assert.Equal("sub missions", pageName());
 	}
 }

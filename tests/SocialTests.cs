@@ -1,5 +1,4 @@
 using System;
-using System.Reflection;
 using System.Text.RegularExpressions;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
@@ -7,28 +6,11 @@ using UnityEngine.SceneManagement;
 using Xunit;
 
 /// <summary>
-/// A lobby test that starts, and leaves, as a new run of the program does: the game's postmen keep
-/// the player, the inbox, the friends, the news and the poke boards in statics, which one test
-/// process shares.
+/// A lobby test of the social, gem and system pages.
 /// </summary>
 public abstract class FreshLobbyTest : LobbyTest
 {
-	/// <summary>The OK of the connection dialog, which may sit over another dialog with a "button 1".</summary>
-	protected const string ConnectionOK = "UI Root/dialog controller/connection/dialog/buttons/button 1";
-
-	protected FreshLobbyTest(Action<JObject> seedChange) : base(seedChange) {
-		forgetCaches();
-	}
-
-	public override void Dispose() {
-		base.Dispose();
-		forgetCaches();
-	}
-
-	protected static void forgetCaches() {
-		foreach (Type postman in new[] { typeof(PlayerPostman), typeof(MessagePostman), typeof(RelationshipPostman), typeof(NewsPostman), typeof(PokePostman) })
-			postman.GetField("mInstance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-	}
+	protected FreshLobbyTest(Action<JObject> seedChange) : base(seedChange) { }
 
 	/// <summary>Into the lobby, past the news and the prompt for unread messages (to the inbox).</summary>
 	protected LobbyManager enter() {
@@ -38,13 +20,6 @@ public abstract class FreshLobbyTest : LobbyTest
 		return lm;
 	}
 
-	/// <summary>An active label shows this text.</summary>
-	protected static bool showing(string text) {
-		foreach (GameObject root in SceneManager.GetActiveScene().GetRootGameObjects())
-			foreach (UILabel label in root.GetComponentsInChildren<UILabel>())
-				if (label.text.Contains(text)) return true;
-		return false;
-	}
 
 	/// <summary>The list row (its name) whose label shows this text.</summary>
 	protected static string row(string text) {
@@ -136,7 +111,7 @@ public class SocialTests : FreshLobbyTest
 		EngineLoop.Reset();
 		EngineSettings.DataFolder = System.IO.Path.Combine(dataFolder, "device 2");
 		Authentication.instance.clearToken();
-		forgetCaches();
+		forgetSingletons();
 		Scenes.Load("logo");
 		Assert.True(EngineLoop.RunUntil(() => UnityEngine.Object.FindObjectOfType<LogoManager>().startButton.gameObject.activeSelf, 10f));
 		run("tap screen", "wait 1", "tap I have read the EULA", "tap agree", "wait 1", "tap button 2", "wait 1",

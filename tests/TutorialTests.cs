@@ -17,12 +17,6 @@ public class TutorialTests : ServerTest
 		return null;
 	}
 
-	static bool showing(string key) {
-		foreach (GameObject root in SceneManager.GetActiveScene().GetRootGameObjects())
-			foreach (UILabel label in root.GetComponentsInChildren<UILabel>())
-				if (label.text.Contains(key)) return true;
-		return false;
-	}
 
 	static void tap(GameObject go) {
 		Assert.True(UICamera.Tap(go), "cannot tap " + (go == null ? "null" : go.name));
