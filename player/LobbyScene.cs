@@ -126,7 +126,7 @@ public static partial class SceneTable
 		return o.GetComponent<DisplayChessman>();
 	}
 
-	/// <summary>The team carousel: five slots, each a leader, a support leader and four members, and a dot each.</summary>
+	/// <summary>The team carousel: five slots (a tap centres on one), each a leader, a support leader and four members, and a dot each.</summary>
 	static LobbyPage TeamPage(SceneBuilder b, GameObject pages, Type page) {
 		PageTeam p = (PageTeam)Page(b, pages, page, null);
 		GameObject slots = b.Child(p.gameObject, "slotPanel", typeof(UIPanel), typeof(UIScrollView), typeof(UICenterOnChild));
@@ -137,8 +137,9 @@ public static partial class SceneTable
 		TeamSlot[] teamSlots = new TeamSlot[p.maxTeamNumber];
 		UISprite[] dots = new UISprite[p.maxTeamNumber];
 		for (int i = 0; i < teamSlots.Length; i++) {
-			GameObject slot = b.Child(slots, "team " + (i + 1), typeof(TeamSlot), typeof(BoxCollider));
+			GameObject slot = b.Child(slots, "team " + (i + 1), typeof(TeamSlot), typeof(BoxCollider), typeof(UICenterOnClick));
 			teamSlots[i] = slot.GetComponent<TeamSlot>();
+			b.Set(teamSlots[i], "teamIndex", i);
 			b.Set(teamSlots[i], "leader", Piece(slot, "leader"));
 			b.Set(teamSlots[i], "supportLeader", Piece(slot, "supportLeader"));
 			List<DisplayChessman> members = new List<DisplayChessman>();

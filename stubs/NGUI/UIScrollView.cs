@@ -2,7 +2,8 @@
 // UIScrollBar derive from it) holds a value from 0 to 1 and its background/foreground widgets;
 // UIScrollView moves its content under its panel's clip region and tells the panel
 // (onClipMove); UIDragScrollView names the scroll view that drags on its object move;
-// UICenterOnChild reports the child it centres on; UITextList keeps lines of text.
+// UICenterOnChild reports the child it centres on, and UICenterOnClick centres on its tapped
+// object; UITextList keeps lines of text.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -155,6 +156,15 @@ public class UICenterOnChild : MonoBehaviour
 		if (target == null) return;
 		mCenteredObject = target.gameObject;
 		if (onCenter != null) onCenter(mCenteredObject);
+	}
+}
+
+/// <summary>On a tap, the UICenterOnChild above centres on this object.</summary>
+public class UICenterOnClick : MonoBehaviour
+{
+	void OnClick() {
+		UICenterOnChild center = NGUITools.FindInParents<UICenterOnChild>(gameObject);
+		if (center != null && center.enabled) center.CenterOn(transform);
 	}
 }
 
