@@ -1,4 +1,4 @@
-// The player's commands: show the screen, tap an object, type into an input, wait.
+// The player's commands: show the screen, tap or long-press an object, type into an input, wait.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -28,6 +28,17 @@ public static class Commands
 			else if (!UICamera.Tap(target)) Console.WriteLine("\"" + rest + "\" cannot be tapped");
 			else break;
 			return false;
+		case "press":
+			GameObject held = Find(rest);
+			if (held == null) Console.WriteLine("no object \"" + rest + "\"");
+			else if (!UICamera.Press(held)) Console.WriteLine("\"" + rest + "\" cannot be pressed");
+			else {
+				// Held a second, past a long press's half second, then let go.
+				EngineLoop.Run(1f);
+				UICamera.Release();
+				break;
+			}
+			return false;
 		case "type":
 			return Type(rest);
 		case "wait":
@@ -36,7 +47,7 @@ public static class Commands
 			else Console.WriteLine("wait <seconds>");
 			break;
 		default:
-			Console.WriteLine("commands: show, tap <name or path>, tap (on empty space), type <name or path> <text>, wait <seconds>, quit");
+			Console.WriteLine("commands: show, tap <name or path>, tap (on empty space), press <name or path>, type <name or path> <text>, wait <seconds>, quit");
 			return false;
 		}
 		return true;

@@ -4,6 +4,7 @@
 //   tap <name or path>           taps an object (a name, or a path of names from a root: "a/b/c";
 //                                same-named siblings are name#1, name#2 as show lists them)
 //   tap                          taps empty space
+//   press <name or path>         holds a touch on an object for a second (a long press)
 //   type <name or path> <text>   types text into an input field
 //   wait <seconds>               runs that many seconds of simulated time
 //   quit

@@ -79,7 +79,7 @@ public class UICamera : MonoBehaviour
 	/// The first half of a tap: go becomes the pressed object, onPress(go, true), OnPress(true),
 	/// and go is selected. A touch still held is released first.
 	/// </summary>
-	static bool Press(GameObject go) {
+	public static bool Press(GameObject go) {
 		if (go == null || !go.activeInHierarchy || !HasEnabledCollider(go)) return false;
 		PressObject(go);
 		return true;
@@ -89,7 +89,7 @@ public class UICamera : MonoBehaviour
 	/// The second half: onPress(go, false), OnPress(false), OnClick, and nothing is pressed any
 	/// more. False when nothing was pressed.
 	/// </summary>
-	static bool Release() {
+	public static bool Release() {
 		if (currentTouch == null) currentTouch = new MouseOrTouch();
 		MouseOrTouch touch = currentTouch;
 		GameObject go = touch.pressed;
