@@ -1,4 +1,5 @@
-using System.Collections.Generic;
+using System;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -6,14 +7,25 @@ using Xunit;
 public class BoxTests : LobbyTest
 {
 	// The welcome message read already, so the news leads straight to the missions.
-	public BoxTests() : base(seed => seed["messages"][0]["isRead"] = true) { }
+	public BoxTests() : base(seed => seed["messages"][0]["isRead"] = true) {
+		forgetStatics();
+	}
+
+	public override void Dispose() {
+		base.Dispose();
+		forgetStatics();
+	}
+
+	/// <summary>As a new run of the program: the postmen's player, news, missions and friends, kept in statics, are gone.</summary>
+	static void forgetStatics() {
+		foreach (Type postman in new[] { typeof(PlayerPostman), typeof(NewsPostman), typeof(MissionPostman), typeof(RelationshipPostman) })
+			postman.GetField("mInstance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+	}
 
 	/// <summary>Into the lobby, past the news, then to a tab and a row of its page.</summary>
 	LobbyManager open(string tab, string row) {
 		LobbyManager lm = enterLobby();
-		// The news shows when this process has none of today's yet.
-		if (pageName() == "news") run("tap button 1", "wait 2");
-		run("tap tab " + tab, "wait 2");
+		run("tap button 1", "wait 2", "tap tab " + tab, "wait 2");
 		if (row != null) run("tap " + row, "wait 2");
 		return lm;
 	}
@@ -32,14 +44,14 @@ public class BoxTests : LobbyTest
 		run("tap team 2", "tap tab Dungeon", "wait 2");
 		Assert.Equal(1, box().selectedTeam);
 
+		forgetStatics();
 		Scenes.Load("logo");
-		Assert.True(EngineLoop.RunUntil(() => Object.FindObjectOfType<LogoManager>().startButton.gameObject.activeSelf, 10f));
+		Assert.True(EngineLoop.RunUntil(() => UnityEngine.Object.FindObjectOfType<LogoManager>().startButton.gameObject.activeSelf, 10f));
 		run("tap screen");
 		Assert.True(EngineLoop.RunUntil(() => (lm = LobbyManager.instance) != null && lm.getCurrentPage() != null, 30f));
 		EngineLoop.Run(2f);
-		// The box comes whole from the server at sign-in.
 		Assert.Equal(1, box().selectedTeam);
-		run("tap tab Team", "wait 2");
+		run("tap button 1", "wait 2", "tap tab Team", "wait 2");
 		Assert.Equal("slider selected", ((PageTeam)lm.getPage("team")).dots[1].spriteName);
 	}
 
