@@ -53,7 +53,6 @@ public class BattleTests : ServerTest
 	}
 
 	static void load(string scene) {
-		Random.InitState(1);
 		SceneTable.Register(new List<string>());
 		Scenes.Load(scene);
 	}

@@ -1,5 +1,4 @@
 using System;
-using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -7,20 +6,7 @@ using Xunit;
 public class BoxTests : LobbyTest
 {
 	// The welcome message read already, so the news leads straight to the missions.
-	public BoxTests() : base(seed => seed["messages"][0]["isRead"] = true) {
-		forgetStatics();
-	}
-
-	public override void Dispose() {
-		base.Dispose();
-		forgetStatics();
-	}
-
-	/// <summary>As a new run of the program: the postmen's player, news, missions and friends, kept in statics, are gone.</summary>
-	static void forgetStatics() {
-		foreach (Type postman in new[] { typeof(PlayerPostman), typeof(NewsPostman), typeof(MissionPostman), typeof(RelationshipPostman) })
-			postman.GetField("mInstance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-	}
+	public BoxTests() : base(seed => seed["messages"][0]["isRead"] = true) { }
 
 	/// <summary>Into the lobby, past the news, then to a tab and a row of its page.</summary>
 	LobbyManager open(string tab, string row) {
@@ -44,7 +30,7 @@ public class BoxTests : LobbyTest
 		run("tap team 2", "tap tab Dungeon", "wait 2");
 		Assert.Equal(1, box().selectedTeam);
 
-		forgetStatics();
+		forgetSingletons();
 		Scenes.Load("logo");
 		Assert.True(EngineLoop.RunUntil(() => UnityEngine.Object.FindObjectOfType<LogoManager>().startButton.gameObject.activeSelf, 10f));
 		run("tap screen");

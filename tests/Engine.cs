@@ -7,7 +7,7 @@ using Xunit;
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 /// <summary>
-/// Gives each test a clean world: every object destroyed, time at zero and its own data folder.
+/// Gives each test a clean world: every object destroyed, time at zero, one random seed and its own data folder.
 /// </summary>
 public abstract class EngineTest : IDisposable
 {
@@ -16,6 +16,8 @@ public abstract class EngineTest : IDisposable
 	protected EngineTest() {
 		EngineLoop.Reset();
 		forgetSingletons();
+		// Random targets and draws repeat from run to run.
+		UnityEngine.Random.InitState(1);
 		dataFolder = Path.Combine(Path.GetTempPath(), "nomads-test-" + Guid.NewGuid().ToString("N"));
 		EngineSettings.DataFolder = dataFolder;
 	}

@@ -9,7 +9,6 @@ public class TestingChainTests : ServerTest
 	public void everyScriptedCheckPasses() {
 		signIn();
 		// Some checks depend on random targets; a seed makes the run repeat.
-		Random.InitState(1);
 		List<string> errors = new List<string>();
 		List<string> passed = new List<string>();
 		Application.LogCallback log = (message, stack, type) => {
