@@ -30,12 +30,8 @@ public class BoxTests : LobbyTest
 		run("tap team 2", "tap tab Dungeon", "wait 2");
 		Assert.Equal(1, box().selectedTeam);
 
-		forgetSingletons();
-		Scenes.Load("logo");
-		Assert.True(EngineLoop.RunUntil(() => UnityEngine.Object.FindObjectOfType<LogoManager>().startButton.gameObject.activeSelf, 10f));
-		run("tap screen");
-		Assert.True(EngineLoop.RunUntil(() => (lm = LobbyManager.instance) != null && lm.getCurrentPage() != null, 30f));
-		EngineLoop.Run(2f);
+		onDevice(dataFolder);
+		startAgain();
 		Assert.Equal(1, box().selectedTeam);
 		run("tap button 1", "wait 2", "tap tab Team", "wait 2");
 		Assert.Equal("slider selected", ((PageTeam)lm.getPage("team")).dots[1].spriteName);

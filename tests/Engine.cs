@@ -69,9 +69,9 @@ public abstract class ServerTest : EngineTest
 		Authentication.instance.clearToken();
 	}
 
-	protected void signIn() {
+	protected void signIn(string name = "tester") {
 		bool done = false;
-		Authentication.instance.createAccount("tester", "", () => done = true, fail);
+		Authentication.instance.createAccount(name, "", () => done = true, fail);
 		Assert.True(EngineLoop.RunUntil(() => done, 10f), "no account");
 		done = false;
 		ChessPostman.instance.checkChessmanDictionaryVersion(() => done = true, fail);

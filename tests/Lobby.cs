@@ -19,8 +19,21 @@ public abstract class LobbyTest : ServerTest
 	}) { }
 
 	/// <summary>Makes the account, then starts the program again: the logo signs in with the stored key and loads the lobby.</summary>
-	protected LobbyManager enterLobby() {
-		signIn();
+	protected LobbyManager enterLobby(string name = "tester") {
+		signIn(name);
+		return startAgain();
+	}
+
+	/// <summary>The program ends; the next start is on the device whose data folder that is.</summary>
+	protected void onDevice(string folder) {
+		EngineLoop.Reset();
+		EngineSettings.DataFolder = folder;
+		Authentication.instance.clearToken();
+		forgetSingletons();
+	}
+
+	/// <summary>A start with an account stored: the logo signs in with its key and loads the lobby.</summary>
+	protected LobbyManager startAgain() {
 		SceneTable.Register(new List<string>());
 		Scenes.Load("logo");
 		Assert.True(EngineLoop.RunUntil(() => UnityEngine.Object.FindObjectOfType<LogoManager>().startButton.gameObject.activeSelf, 10f));

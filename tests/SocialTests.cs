@@ -13,8 +13,8 @@ public abstract class FreshLobbyTest : LobbyTest
 	protected FreshLobbyTest(Action<JObject> seedChange) : base(seedChange) { }
 
 	/// <summary>Into the lobby, past the news and the prompt for unread messages (to the inbox).</summary>
-	protected LobbyManager enter() {
-		LobbyManager lm = enterLobby();
+	protected LobbyManager enter(string name = "tester") {
+		LobbyManager lm = enterLobby(name);
 		run("tap button 1", "wait 2");
 		if (pageName() == "news") run("tap button 1", "wait 2");
 		return lm;
@@ -36,56 +36,50 @@ public abstract class FreshLobbyTest : LobbyTest
 /// <summary>J23-J25, J28-J31 and J4: friends, the inbox, and the system page's rows.</summary>
 public class SocialTests : FreshLobbyTest
 {
-	const string FriendRequest = "{\"_id\":\"req1\",\"template\":\"RequestFriend\",\"subject\":\"Friend request from {player}\","
-		+ "\"message\":\"{player} asks. {num}/{max}\",\"sendFrom\":{\"displayId\":200001,\"playerName\":\"Traveller\",\"rank\":5,\"supportLeader\":[\"hero_2\"]}}";
+	public SocialTests() : base(seed => seed["settings"]["communityEnabled"] = true) { }
 
-	public SocialTests() : base(seed => {
-		((JArray)seed["messages"]).Add(JObject.Parse(FriendRequest));
-		seed["settings"]["communityEnabled"] = true;
-	}) { }
-
+	/// <summary>Two accounts on one server (two devices): one invites the other by display ID, the other accepts in its inbox, each lists the other, and one removes the other.</summary>
 	[Fact]
-	public void theHubInvitesAFriendByDisplayId() {
+	public void twoPlayersBefriendThroughTheInboxThenOneRemovesTheOther() {
 		enter();
+		string alice = PlayerData.getDisplayId(PlayerPostman.instance.getDisplayId()).Replace(",", "");
+		onDevice(System.IO.Path.Combine(dataFolder, "device 2"));
+		enter("bob");
 		run("tap tab Friends", "wait 2");
 		Assert.Equal("mid social", pageName());
 		Assert.NotNull(row("0/20"));
 		run("tap row 2", "wait 1", "type friend id input 999999", "tap button 1", "wait 2");
 		Assert.True(showing("dialog_msg_invite_target_not_found"));
-		run("tap " + ConnectionOK, "wait 1", "type friend id input 200001", "tap button 1", "wait 2");
+		run("tap " + ConnectionOK, "wait 1", "type friend id input " + alice, "tap button 1", "wait 2");
 		Assert.True(showing("dialog_msg_invite_ok"));
-	}
 
-	[Fact]
-	public void aFriendIsListedThenRemoved() {
-		enter();
-		bool done = false;
-		RelationshipPostman.instance.confirmFriendRequest("req1", () => done = true, (e, c, m) => Assert.Fail(c));
-		Assert.True(EngineLoop.RunUntil(() => done, 5f));
-		run("tap tab Friends", "wait 2", "tap row 1", "wait 2");
+		onDevice(dataFolder);
+		startAgain();
+		run("tap button 1", "wait 2", "tap button 1", "wait 2");
+		Assert.Equal("messages", pageName());
+		run("tap " + row("Friend request from bob"), "wait 2", "tap button 1", "wait 2");
+		Assert.True(showing("dialog_msg_accept_friend_request_ok"));
+		run("tap button 1", "wait 2", "tap tab Friends", "wait 2", "tap row 1", "wait 2");
 		Assert.Equal("friends", pageName());
-		Assert.NotNull(row("Traveller"));
+		Assert.NotNull(row("bob"));
+
+		onDevice(System.IO.Path.Combine(dataFolder, "device 2"));
+		startAgain();
+		run("tap button 1", "wait 2", "tap button 1", "wait 2", "tap tab Friends", "wait 2", "tap row 1", "wait 2");
+		Assert.NotNull(row("tester"));
 		run("tap row 0", "wait 1", "tap button 1", "wait 1", "tap button 1", "wait 2");
 		Assert.True(showing("dialog_msg_no_friend"));
 	}
 
 	[Fact]
-	public void theInboxGivesTheGiftAcceptsTheFriendAndDeletes() {
+	public void theInboxGivesTheGiftThenDeletesIt() {
 		enter();
 		Assert.Equal("messages", pageName());
 		run("tap " + row("Welcome"), "wait 2");
 		Assert.Equal("55", gem());
 		Assert.Equal("5,100", LobbyManager.instance.topFrame.coinLabel.text);
-		run("tap button 2", "wait 1", "tap " + row("Friend request from Traveller"), "wait 2");
-		Assert.True(showing("Traveller asks. 0/20"));
-		run("tap button 1", "wait 2");
-		Assert.True(showing("dialog_msg_accept_friend_request_ok"));
-		run("tap button 1", "wait 2");
-		Assert.Null(row("Friend request from Traveller"));
-		run("tap " + row("Welcome"), "wait 1", "tap button 1", "wait 1", "tap button 1", "wait 2");
+		run("tap button 2", "wait 1", "tap " + row("Welcome"), "wait 1", "tap button 1", "wait 1", "tap button 1", "wait 2");
 		Assert.True(showing("dialog_msg_no_message"));
-		run("tap button 1", "wait 2", "tap row 1", "wait 2");
-		Assert.NotNull(row("Traveller"));
 	}
 
 	[Fact]
@@ -108,10 +102,7 @@ public class SocialTests : FreshLobbyTest
 		UILabel text = LobbyManager.instance.dialogController.GetComponentInChildren<DialogLarge>().descriptionLargeLabel;
 		string code = Regex.Match(text.text, "Transfer code: (\\w+)").Groups[1].Value;
 
-		EngineLoop.Reset();
-		EngineSettings.DataFolder = System.IO.Path.Combine(dataFolder, "device 2");
-		Authentication.instance.clearToken();
-		forgetSingletons();
+		onDevice(System.IO.Path.Combine(dataFolder, "device 2"));
 		Scenes.Load("logo");
 		Assert.True(EngineLoop.RunUntil(() => UnityEngine.Object.FindObjectOfType<LogoManager>().startButton.gameObject.activeSelf, 10f));
 		run("tap screen", "wait 1", "tap I have read the EULA", "tap agree", "wait 1", "tap button 2", "wait 1",
