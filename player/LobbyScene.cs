@@ -197,8 +197,8 @@ public static partial class SceneTable
 	static PokeHole[] Holes(SceneBuilder b, GameObject board, string name) {
 		PokeHole[] holes = new PokeHole[25];
 		for (int i = 0; i < holes.Length; i++) {
-			holes[i] = b.Child(board, name + i, typeof(PokeHole), typeof(UISprite), typeof(BoxCollider)).GetComponent<PokeHole>();
-			b.Set(holes[i], "sprite", holes[i].GetComponent<UISprite>());
+			// The hole's sprite is a child of its own (shown once poked), made by the scene rule.
+			holes[i] = b.Child(board, name + i, typeof(PokeHole), typeof(BoxCollider)).GetComponent<PokeHole>();
 			b.Set(holes[i], "point", new Vector2(i % 5, i / 5));
 		}
 		return holes;
