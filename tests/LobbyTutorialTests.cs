@@ -1,4 +1,3 @@
-using System.Reflection;
 using Newtonsoft.Json.Linq;
 using Xunit;
 
@@ -13,17 +12,6 @@ public abstract class LobbyTutorialTest : LobbyTest
 		for (int i = 0; i < done; i++) tutorial[i] = true;
 		seed["player"]["_achievement"]["tutorial"] = JArray.FromObject(tutorial);
 	}) { }
-
-	/// <summary>
-	/// The game's singletons outlive a test: the step noted as finished, the news and the poke board
-	/// from here are not the next test's.
-	/// </summary>
-	public override void Dispose() {
-		base.Dispose();
-		Nomads.DataCenter.DefaultCenter().removeKey("finished tutorial");
-		PokePostman.instance.clearPokeData();
-		typeof(NewsPostman).GetField("mInstance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-	}
 
 	protected static bool dialogSays(string key) {
 		foreach (UILabel label in LobbyManager.instance.dialogController.GetComponentsInChildren<UILabel>())
