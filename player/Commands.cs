@@ -110,7 +110,7 @@ public static class Commands
 		return null;
 	}
 
-	/// <summary>An active object by a path of names from a root, or by its name (tappable ones first).</summary>
+	/// <summary>An active object by a path of names from a root, or by its name or name#k as show lists it (tappable ones first).</summary>
 	static GameObject Find(string nameOrPath) {
 		GameObject[] roots = SceneManager.GetActiveScene().GetRootGameObjects();
 		if (nameOrPath.Contains("/")) {
@@ -126,7 +126,7 @@ public static class Commands
 		GameObject found = null;
 		foreach (GameObject root in roots)
 			foreach (Transform t in root.GetComponentsInChildren<Transform>()) {
-				if (t.name != nameOrPath) continue;
+				if (t.name != nameOrPath && (t.parent == null || Numbered(t.parent, t) != nameOrPath)) continue;
 				if (Tappable(t.gameObject)) return t.gameObject;
 				if (found == null) found = t.gameObject;
 			}
