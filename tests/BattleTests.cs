@@ -6,14 +6,6 @@ using Xunit;
 /// <summary>J11, J14: a battle in the "game play" scene, played with taps as the player does.</summary>
 public class BattleTests : ServerTest
 {
-	/// <summary>The first active object of that name that can be tapped, as the player's tap finds it.</summary>
-	static GameObject shown(string name) {
-		foreach (GameObject root in SceneManager.GetActiveScene().GetRootGameObjects())
-			foreach (Transform t in root.GetComponentsInChildren<Transform>())
-				if (t.name == name && t.GetComponent<Collider>() != null && t.GetComponent<Collider>().enabled) return t.gameObject;
-		return null;
-	}
-
 	/// <summary>Taps the button whose label reads that text (labels show their keys).</summary>
 	static void tapLabel(string text) {
 		GameObject button = null;
@@ -23,12 +15,12 @@ public class BattleTests : ServerTest
 	}
 
 	static GameObject labelled(string text) {
-		UILabel label = showing(text);
+		UILabel label = labelReading(text);
 		return label != null && label.transform.parent.GetComponent<Collider>() != null ? label.transform.parent.gameObject : null;
 	}
 
 	/// <summary>The active label that reads that text.</summary>
-	static UILabel showing(string text) {
+	static UILabel labelReading(string text) {
 		foreach (GameObject root in SceneManager.GetActiveScene().GetRootGameObjects())
 			foreach (UILabel label in root.GetComponentsInChildren<UILabel>())
 				if (label.text == text) return label;
@@ -86,12 +78,6 @@ public class BattleTests : ServerTest
 		Assert.True(EngineLoop.RunUntil(() => gm.bf.unitController.getChessman(point) == card, 10f));
 	}
 
-	static GamePlayFlag flagAt(GamePlayManager gm, Vector3 point, GamePlayFlag.Style style) {
-		foreach (GamePlayFlag flag in gm.bf.flagFolder.GetComponentsInChildren<GamePlayFlag>())
-			if (flag.point == point && flag.style == style) return flag;
-		return null;
-	}
-
 	[Fact]
 	public void playAPieceThenPassGoesRoundTheTurn() {
 		signIn();
@@ -129,12 +115,12 @@ public class BattleTests : ServerTest
 		BattlefieldData bd = saveMission(null);
 		load("game play");
 		// "view battlefield" closes the offer; the start button brings it back.
-		Assert.True(EngineLoop.RunUntil(() => shown("view battlefield") != null, 10f));
-		tap(shown("view battlefield"));
-		tap(shown("startButton"));
+		Assert.True(EngineLoop.RunUntil(() => tappable("view battlefield") != null, 10f));
+		tap(tappable("view battlefield"));
+		tap(tappable("startButton"));
 		// The server grants the one redraw: the new hand is saved and the offer returns without "redraw".
 		tapLabel("bf_btn_redraw");
-		Assert.True(EngineLoop.RunUntil(() => showing("bf_redraw_finished_desc") != null, 10f));
+		Assert.True(EngineLoop.RunUntil(() => labelReading("bf_redraw_finished_desc") != null, 10f));
 		Assert.Null(labelled("bf_btn_redraw"));
 		tapLabel("bf_btn_dont_redraw");
 		GamePlayManager gm = heroTurn();
@@ -216,7 +202,7 @@ public class BattleTests : ServerTest
 		Assert.Equal("heroIdle", gm.fsm.currentState());
 		// "Don't ask again" is kept; the pass ends the turn and the dungeon takes the hero's camp.
 		tap(gm.uiController.passButton);
-		tap(shown("check box"));
+		tap(tappable("check box"));
 		tapLabel("bf_btn_pass");
 		Assert.Equal(0, PlayerPrefs.GetInt("warn pass", 1));
 		Assert.True(EngineLoop.RunUntil(() => gm.uiController.loseAnimation.gameObject.activeSelf, 60f));
@@ -231,17 +217,17 @@ public class BattleTests : ServerTest
 		saveMission(null);
 		GamePlayManager gm = startBattle();
 		tap(gm.uiController.menuButton.gameObject);
-		Assert.NotNull(showing("mission_1_1"));
-		tap(shown("speed up"));
+		Assert.NotNull(labelReading("mission_1_1"));
+		tap(tappable("speed up"));
 		Assert.Equal(1, PlayerPrefs.GetInt("game speed", 0));
 		Assert.Equal(2f, Time.timeScale);
-		tap(shown("continue"));
-		Assert.Null(shown("retreat"));
+		tap(tappable("continue"));
+		Assert.Null(tappable("retreat"));
 
 		// The menu shows the kept speed; retreat asks, then records a loss and leaves for the lobby.
 		tap(gm.uiController.menuButton.gameObject);
-		Assert.True(shown("speed up").GetComponent<UIToggle>().value);
-		tap(shown("retreat"));
+		Assert.True(tappable("speed up").GetComponent<UIToggle>().value);
+		tap(tappable("retreat"));
 		tapLabel("dialog_btn_confirm_quit_battle_command");
 		Assert.True(inLobby());
 		Assert.Equal(BattlefieldData.BattleStatus.Lose, saved().status);
@@ -255,8 +241,8 @@ public class BattleTests : ServerTest
 		TutorialPostman.instance.finishTutorial(0, reward => done = true, (e, code, message) => Assert.Fail(message));
 		Assert.True(EngineLoop.RunUntil(() => done, 10f));
 		load("logo");
-		Assert.True(EngineLoop.RunUntil(() => showing("logo_tap_to_start") != null, 10f));
-		tap(shown("screen"));
+		waitForStartPrompt();
+		tap(tappable("screen"));
 
 		// The battle starts over from the saved dungeon, its chests cleared, with the redraw offer.
 		tapLabel("bf_btn_dont_redraw");

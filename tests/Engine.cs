@@ -29,6 +29,21 @@ public abstract class EngineTest : IDisposable
 				if (f.FieldType == t && !f.IsInitOnly && !f.IsLiteral) f.SetValue(null, null);
 	}
 
+	/// <summary>The first active object of that name with an enabled collider, as the player's tap finds it.</summary>
+	protected static GameObject tappable(string name) {
+		foreach (GameObject root in UnityEngine.SceneManagement.SceneManager.GetActiveScene().GetRootGameObjects())
+			foreach (Collider c in root.GetComponentsInChildren<Collider>())
+				if (c.name == name && c.enabled) return c.gameObject;
+		return null;
+	}
+
+	/// <summary>The board's flag of that style at the point.</summary>
+	protected static GamePlayFlag flagAt(GamePlayManager gm, Vector3 point, GamePlayFlag.Style style) {
+		foreach (GamePlayFlag flag in gm.bf.flagFolder.GetComponentsInChildren<GamePlayFlag>())
+			if (flag.point == point && flag.style == style) return flag;
+		return null;
+	}
+
 	/// <summary>Whether an active label shows the text.</summary>
 	protected static bool showing(string text) {
 		foreach (GameObject root in UnityEngine.SceneManagement.SceneManager.GetActiveScene().GetRootGameObjects())
@@ -67,6 +82,11 @@ public abstract class ServerTest : EngineTest
 		EngineSettings.ServerAddress = server.BaseAddress;
 		// A new server knows no token that an earlier test was given.
 		Authentication.instance.clearToken();
+	}
+
+	/// <summary>Waits for the logo scene's start prompt, which shows once billing has answered.</summary>
+	protected static void waitForStartPrompt() {
+		Assert.True(EngineLoop.RunUntil(() => UnityEngine.Object.FindObjectOfType<LogoManager>().startButton.gameObject.activeSelf, 10f), "no start prompt");
 	}
 
 	protected void signIn(string name = "tester") {

@@ -36,7 +36,7 @@ public abstract class LobbyTest : ServerTest
 	protected LobbyManager startAgain() {
 		SceneTable.Register(new List<string>());
 		Scenes.Load("logo");
-		Assert.True(EngineLoop.RunUntil(() => UnityEngine.Object.FindObjectOfType<LogoManager>().startButton.gameObject.activeSelf, 10f));
+		waitForStartPrompt();
 		run("tap screen");
 		LobbyManager lm = null;
 		Assert.True(EngineLoop.RunUntil(() => (lm = LobbyManager.instance) != null && lm.getCurrentPage() != null, 30f), "no lobby");

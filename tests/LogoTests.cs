@@ -24,7 +24,7 @@ public class LogoTests : ServerTest
 		SceneTable.Register(new List<string>());
 		Scenes.Load("logo");
 		// The start prompt appears once the logo has faded and billing has answered.
-		Assert.True(EngineLoop.RunUntil(() => named("start button") != null, 10f));
+		waitForStartPrompt();
 
 		tap("screen");
 		tap("read EULA");
@@ -49,13 +49,13 @@ public class LogoTests : ServerTest
 		signIn();
 		SceneTable.Register(new List<string>());
 		Scenes.Load("logo");
-		Assert.True(EngineLoop.RunUntil(() => named("start button") != null, 10f));
+		waitForStartPrompt();
 		tap("screen");
 		Assert.True(EngineLoop.RunUntil(() => Object.FindObjectOfType<DCTutorial1>() != null, 30f));
 		Assert.Equal("tester", PlayerPostman.instance.playerData.playerName);
 
 		Scenes.Load("logo");
-		Assert.True(EngineLoop.RunUntil(() => named("start button") != null, 10f));
+		waitForStartPrompt();
 		// The clear-battle-data button drops the downloaded dictionary; the account stays.
 		tap("clear battle data button");
 		Assert.Null(DCIo.instance.readPersistentString("d_3"));

@@ -142,12 +142,6 @@ public class MissionTests : MissionTest
 		Assert.Equal(31, PlayerPostman.instance.playerData._box.chesspieces.Length);
 	}
 
-	static GamePlayFlag flagAt(GamePlayManager gm, Vector3 point, GamePlayFlag.Style style) {
-		foreach (GamePlayFlag flag in gm.bf.flagFolder.GetComponentsInChildren<GamePlayFlag>())
-			if (flag.point == point && flag.style == style) return flag;
-		return null;
-	}
-
 	[Fact]
 	public void askFriendSendsTheRequestAndTellsOfTheServersRefusal() {
 		LobbyManager lm = enterMissions();

@@ -104,7 +104,7 @@ public class SocialTests : FreshLobbyTest
 
 		onDevice(System.IO.Path.Combine(dataFolder, "device 2"));
 		Scenes.Load("logo");
-		Assert.True(EngineLoop.RunUntil(() => UnityEngine.Object.FindObjectOfType<LogoManager>().startButton.gameObject.activeSelf, 10f));
+		waitForStartPrompt();
 		run("tap screen", "wait 1", "tap I have read the EULA", "tap agree", "wait 1", "tap button 2", "wait 1",
 			"type display id input " + PlayerData.getDisplayId(displayId), "type transfer code input WRONG", "tap button 1", "wait 2");
 		Assert.True(showing("msg_transfer_fail"));

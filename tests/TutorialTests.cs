@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using Xunit;
 
 /// <summary>J33, J34: the two scripted battles, followed by taps as the guide asks, back to the lobby.</summary>
@@ -8,15 +7,6 @@ public class TutorialTests : ServerTest
 {
 	GamePlayManager gm;
 	DCTutorial tutorial;
-
-	/// <summary>The first active object of that name with an enabled collider, as the player's tap finds it.</summary>
-	static GameObject tappable(string name) {
-		foreach (GameObject root in SceneManager.GetActiveScene().GetRootGameObjects())
-			foreach (Collider c in root.GetComponentsInChildren<Collider>())
-				if (c.name == name && c.enabled) return c.gameObject;
-		return null;
-	}
-
 
 	static void tap(GameObject go) {
 		Assert.True(UICamera.Tap(go), "cannot tap " + (go == null ? "null" : go.name));
@@ -30,9 +20,7 @@ public class TutorialTests : ServerTest
 	}
 
 	GameObject flagAt(float x, float y, GamePlayFlag.Style style) {
-		foreach (GamePlayFlag flag in gm.bf.flagFolder.GetComponentsInChildren<GamePlayFlag>())
-			if (flag.point == new Vector3(x, y) && flag.style == style) return flag.gameObject;
-		return null;
+		return flagAt(gm, new Vector3(x, y), style).gameObject;
 	}
 
 	/// <summary>The account's first start after it was made: the logo signs in (the lobby needs the player's data) and sends it to the first tutorial.</summary>
@@ -40,7 +28,7 @@ public class TutorialTests : ServerTest
 		signIn();
 		SceneTable.Register(new List<string>());
 		Scenes.Load("logo");
-		Assert.True(EngineLoop.RunUntil(() => tappable("screen") != null && Object.FindObjectOfType<LogoManager>().startButton.gameObject.activeSelf, 10f));
+		waitForStartPrompt();
 		tap(tappable("screen"));
 		if (scene != "tutorial 1") Scenes.Load(scene);
 		Assert.True(EngineLoop.RunUntil(() => showing("_step_1"), 60f));
