@@ -49,6 +49,10 @@ public class GemTests : FreshLobbyTest
 		run("tap tab Gem", "wait 2", "tap row 1", "wait 1", "tap button 1", "wait 2");
 		Assert.True(showing("dialog_msg_did_recharge_stamina"));
 		Assert.Equal("24", gem());
+		// The top frame counts from the refill's server time by the device's clock, which the
+		// request's own latency puts a moment behind: it reads full once that moment has passed.
+		System.Threading.Thread.Sleep(1000);
+		run("wait 1");
 		Assert.Equal("20/20", lm.topFrame.staminaLabel.text);
 		run("tap button 1", "wait 1", "tap row 3", "wait 1", "tap button 1", "wait 2");
 		Assert.Equal(45, PlayerPostman.instance.playerData._box.space);
