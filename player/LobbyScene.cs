@@ -31,15 +31,9 @@ public static partial class SceneTable
 		}
 		b.Set(bottom, "tabs", tabs);
 
-		GameObject blocking = b.Child(ui, "blockingPanel", typeof(UIPanel), typeof(BoxCollider));
-		blocking.SetActive(false);
-		b.Set(lm, "blockingPanel", blocking.GetComponent<UIPanel>());
-		GameObject mask = b.Child(ui, "whiteMask", typeof(UISprite));
-		mask.SetActive(false);
-		b.Set(lm, "whiteMask", mask.GetComponent<UISprite>());
-		GameObject detail = b.Child(ui, "DetailPanel", typeof(DetailPanel));
-		b.Child(detail, "backButtonSprite", typeof(UIWidget), typeof(DCUIEventHandler));
-		detail.SetActive(false);
+		b.Set(lm, "blockingPanel", Hidden(b, ui, "blockingPanel", typeof(UIPanel), typeof(BoxCollider)).GetComponent<UIPanel>());
+		b.Set(lm, "whiteMask", Hidden(b, ui, "whiteMask", typeof(UISprite)).GetComponent<UISprite>());
+		Details(b, ui);
 		DialogController(ui);
 
 		GameObject pages = b.Child(ui, "pages");
@@ -84,8 +78,7 @@ public static partial class SceneTable
 
 	/// <summary>A page object, inactive until entered, with its list when it has one.</summary>
 	static LobbyPage Page(SceneBuilder b, GameObject pages, Type page, Type row) {
-		GameObject go = b.Child(pages, page.Name, page);
-		go.SetActive(false);
+		GameObject go = Hidden(b, pages, page.Name, page);
 		LobbyPage p = (LobbyPage)go.GetComponent(page);
 		if (row != null) b.Set(p, "wrapContent", Wrap(b, go, row));
 		return p;
@@ -120,10 +113,7 @@ public static partial class SceneTable
 
 	/// <summary>An instance of the Display Chessman prefab under parent.</summary>
 	static DisplayChessman Piece(GameObject parent, string name) {
-		GameObject o = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("Display Chessman"));
-		o.name = name;
-		o.transform.SetParent(parent.transform, false);
-		return o.GetComponent<DisplayChessman>();
+		return Instance("Display Chessman", parent, name).GetComponent<DisplayChessman>();
 	}
 
 	/// <summary>The team carousel: five slots (a tap centres on one), each a leader, a support leader and four members, and a dot each.</summary>

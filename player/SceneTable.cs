@@ -71,9 +71,15 @@ public static partial class SceneTable
 
 	/// <summary>The dialogs every scene shows: an instance of the dialog controller prefab, under the UI root.</summary>
 	static void DialogController(GameObject ui) {
-		GameObject dialogs = (GameObject)UnityEngine.Object.Instantiate(Resources.Load(DialogControllerPrefab));
-		dialogs.name = "dialog controller";
-		dialogs.transform.SetParent(ui.transform, false);
+		Instance(DialogControllerPrefab, ui, "dialog controller");
+	}
+
+	/// <summary>An instance of the prefab at that Resources path, under parent.</summary>
+	static GameObject Instance(string path, GameObject parent, string name) {
+		GameObject o = (GameObject)UnityEngine.Object.Instantiate(Resources.Load(path));
+		o.name = name;
+		o.transform.SetParent(parent.transform, false);
+		return o;
 	}
 
 	const string DialogControllerPrefab = "Prefab/dialog controller";
@@ -131,14 +137,18 @@ public static partial class SceneTable
 		b.Set(bf, "widthOfCheck", 128f);
 		b.Set(bf, "heightOfCheck", 128f);
 
-		GameObject detail = b.Child(ui, "DetailPanel", typeof(DetailPanel));
-		b.Child(detail, "backButtonSprite", typeof(UIWidget), typeof(DCUIEventHandler));
-		detail.SetActive(false);
+		Details(b, ui);
 		DialogController(ui);
 		b.Root("GamePlayPrefabCenter", typeof(GamePlayPrefabCenter));
 		DCResourcePool pool = b.Root("DCResourcePool", typeof(DCResourcePool)).GetComponent<DCResourcePool>();
 		b.Set(pool, "initData", PoolData());
 		return b;
+	}
+
+	/// <summary>A piece's detail panel under the UI root, hidden until it shows a piece; its back button takes taps.</summary>
+	static void Details(SceneBuilder b, GameObject ui) {
+		GameObject detail = Hidden(b, ui, "DetailPanel", typeof(DetailPanel));
+		b.Child(detail, "backButtonSprite", typeof(UIWidget), typeof(DCUIEventHandler));
 	}
 
 	/// <summary>A child that starts inactive, for what the game shows only when it needs it.</summary>
