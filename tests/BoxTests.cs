@@ -63,14 +63,17 @@ public class BoxTests : LobbyTest
 		PageBox page = (PageBox)lm.getPage("box");
 		DisplayChessman first = page.wrapContent.GetComponentInChildren<ChesspieceRow>().chesspieces[0];
 		Assert.Equal(3, first.getChessmanData().rarity);
+		Assert.Equal("29/40", page.boxNumberLabel.text);
+		// The leader's details: its skill with its cost and power.
+		run(cell("PageBox", 0, 0), "wait 1", "tap button 1", "wait 1");
+		Assert.Equal("chessman_name_" + first.getChessmanData().id, lm.detailPanel.nameLabel.text);
+		Assert.True(showing("(SP 3)\nDeals 2 damage to a unit."));
+		run("tap backButtonSprite", "wait 1");
+		Assert.False(lm.detailPanel.isOpen());
+
 		// Rarity, lowest first.
 		run("tap sort button", "wait 1", "tap 2", "tap button 1", "wait 1");
 		Assert.Equal(1, first.getChessmanData().rarity);
-
-		run(cell("PageBox", 0, 0), "wait 1", "tap button 1", "wait 1");
-		Assert.Equal("chessman_name_" + first.getChessmanData().id, lm.detailPanel.nameLabel.text);
-		run("tap backButtonSprite", "wait 1");
-		Assert.False(lm.detailPanel.isOpen());
 
 		// In battle a long press on a board unit shows it.
 		Scenes.Load("game play");
@@ -91,8 +94,10 @@ public class BoxTests : LobbyTest
 		run(cell("PageSell", 1, 3), cell("PageSell", 4, 4));
 		Assert.Equal("150", page.sellValueLabel.text);
 		run("tap sellButton", "wait 1");
-		Assert.Contains("dialog_msg_rarity_warn", lm.dialogController.GetComponentInChildren<UILabel>().text);
-		run("tap button 1", "wait 1", "tap button 1", "wait 2");
+		Assert.Contains("rarity 3 or more", lm.dialogController.GetComponentInChildren<UILabel>().text);
+		run("tap button 1", "wait 1");
+		Assert.Contains("Sell these pieces for 150 coins?", lm.dialogController.GetComponentInChildren<UILabel>().text);
+		run("tap button 1", "wait 2");
 		Assert.Equal("5,150", lm.topFrame.coinLabel.text);
 		Assert.Equal(27, box().chesspieces.Length);
 		Assert.Equal("0/10", page.sellNumberLabel.text);
@@ -106,7 +111,9 @@ public class BoxTests : LobbyTest
 		// Five "15": 5 x ceil(30 x 1 x 0.5).
 		Assert.Equal("75", page.costLabel.text);
 		Assert.True(page.qualityBar.qualityBar.value > 0);
-		run("tap smeltButton", "wait 1", "tap button 1", "wait 4");
+		run("tap smeltButton", "wait 1");
+		Assert.True(showing("Smelt these pieces for 75 coins?"));
+		run("tap button 1", "wait 4");
 		Assert.Equal("4,925", lm.topFrame.coinLabel.text);
 		Assert.Equal(25, box().chesspieces.Length);
 		Assert.True(lm.detailPanel.isOpen());

@@ -17,6 +17,7 @@ public class LobbyTests : LobbyTest
 		Assert.Equal("tester", top.playerNameLabel.text);
 		Assert.Equal("5,000", top.coinLabel.text);
 		Assert.Equal("50", top.gemLabel.text);
+		Assert.Equal("0%", top.expLabel.text);
 		// Five points and a clock that counts down to the sixth (one point each 300 s).
 		Assert.Equal("5/20", top.staminaLabel.text);
 		string clock = top.staminaClockLabel.text;

@@ -29,7 +29,7 @@ public abstract class LobbyTutorialTest : LobbyTest
 	protected static void finished(int row) {
 		run("tap button 1", "wait 3");
 		Assert.Equal("tutorial menu", pageName());
-		Assert.True(dialogSays("tutorial_msg_finish"));
+		Assert.True(dialogSays("Tutorial reward: "));
 		run("tap button 1", "wait 2");
 		Assert.Null(UnityEngine.Object.FindObjectOfType<DCTutorial>());
 		MidTutorialButton[] rows = LobbyManager.instance.getPage("tutorial menu").GetComponentsInChildren<MidTutorialButton>();
@@ -78,10 +78,10 @@ public class PokeTutorialTests : LobbyTutorialTest
 		guideTo("tutorial_4_step_4");
 		run("tap button 1", "tap hole 12", "tap button 1", "wait 6");
 		// The piece drawn, kept or poked again: poking again waits for the countdown.
-		Assert.True(dialogSays("tutorial_4_countdown"));
+		Assert.True(dialogSays("tutorial_4_step_5\n("));
 		Assert.False(Commands.Run("tap button 2"));
 		run("wait 16");
-		Assert.False(dialogSays("tutorial_4_countdown"));
+		Assert.False(dialogSays("tutorial_4_step_5\n("));
 		Assert.True(LobbyManager.instance.dialogController.GetComponentInChildren<DialogLarge>().mediumButtons[1].isEnabled);
 		run("tap button 1", "wait 2");
 		Assert.True(dialogSays("tutorial_4_final"));

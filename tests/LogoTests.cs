@@ -56,6 +56,8 @@ public class LogoTests : ServerTest
 
 		Scenes.Load("logo");
 		waitForStartPrompt();
+		Assert.True(showing("Version 1.0.3"));
+		Assert.True(showing("ID: " + PlayerData.getDisplayId(PlayerPostman.instance.getDisplayId())));
 		// The clear-battle-data button drops the downloaded dictionary; the account stays.
 		tap("clear battle data button");
 		Assert.Null(DCIo.instance.readPersistentString("d_3"));

@@ -130,7 +130,7 @@ public class MissionTests : MissionTest
 		Assert.True(page.clear.gameObject.activeSelf);
 		Assert.Equal("55", lm.topFrame.gemLabel.text);
 		run("tap background", "wait 2");
-		Assert.Equal("reward_detail_gem\n", page.rewardDetail.text);
+		Assert.Equal("Gems +5\n", page.rewardDetail.text);
 
 		// The companion was a stranger: the offer to ask it; declined, the missions show the group cleared.
 		run("tap background", "wait 2");
@@ -186,7 +186,7 @@ public class MissionCheckTests : MissionTest
 		PageMissions missions = (PageMissions)lm.getPage("missions");
 		// Row 0 is the group for rank 5.
 		run("tap row 0", "wait 1");
-		Assert.True(showing("dialog_msg_not_enough_rank"));
+		Assert.True(showing("You need rank 5."));
 		run("tap button 1", "wait 1");
 		Assert.Equal("btn_switch_special", missions.nextMissionLabel.text);
 		run("tap nextMissionButton", "wait 3");
@@ -202,7 +202,7 @@ public class MissionCheckTests : MissionTest
 		run("tap button 1", "wait 1");
 		// The other one offers a recharge for gems.
 		run("tap row 0", "wait 1");
-		Assert.True(showing("dialog_msg_confirm_recharge_stamina"));
+		Assert.True(showing("Recharge stamina for 5 gems?"));
 		Assert.Equal("sub missions", pageName());
 	}
 }

@@ -48,7 +48,9 @@ public class SocialTests : FreshLobbyTest
 		run("tap tab Friends", "wait 2");
 		Assert.Equal("mid social", pageName());
 		Assert.NotNull(row("0/20"));
-		run("tap row 2", "wait 1", "type friend id input 999999", "tap button 1", "wait 2");
+		run("tap row 2", "wait 1");
+		Assert.True(showing("Your ID: " + PlayerData.getDisplayId(PlayerPostman.instance.getDisplayId())));
+		run("type friend id input 999999", "tap button 1", "wait 2");
 		Assert.True(showing("dialog_msg_invite_target_not_found"));
 		run("tap " + ConnectionOK, "wait 1", "type friend id input " + alice, "tap button 1", "wait 2");
 		Assert.True(showing("dialog_msg_invite_ok"));
@@ -58,7 +60,7 @@ public class SocialTests : FreshLobbyTest
 		run("tap button 1", "wait 2", "tap button 1", "wait 2");
 		Assert.Equal("messages", pageName());
 		run("tap " + row("Friend request from bob"), "wait 2", "tap button 1", "wait 2");
-		Assert.True(showing("dialog_msg_accept_friend_request_ok"));
+		Assert.True(showing("bob is now your friend."));
 		run("tap button 1", "wait 2", "tap tab Friends", "wait 2", "tap row 1", "wait 2");
 		Assert.Equal("friends", pageName());
 		Assert.NotNull(row("bob"));
@@ -101,13 +103,14 @@ public class SocialTests : FreshLobbyTest
 		run("tap " + row("Transfer code"), "wait 2");
 		UILabel text = LobbyManager.instance.dialogController.GetComponentInChildren<DialogLarge>().descriptionLargeLabel;
 		string code = Regex.Match(text.text, "Transfer code: (\\w+)").Groups[1].Value;
+		Assert.Matches("Valid until: \\d{4}-\\d\\d-\\d\\d \\d\\d:\\d\\d", text.text);
 
 		onDevice(System.IO.Path.Combine(dataFolder, "device 2"));
 		Scenes.Load("logo");
 		waitForStartPrompt();
 		run("tap screen", "wait 1", "tap I have read the EULA", "tap agree", "wait 1", "tap button 2", "wait 1",
 			"type display id input " + PlayerData.getDisplayId(displayId), "type transfer code input WRONG", "tap button 1", "wait 2");
-		Assert.True(showing("msg_transfer_fail"));
+		Assert.True(showing("The transfer failed. (error "));
 		run("tap " + ConnectionOK, "wait 1", "type transfer code input " + code, "tap button 1");
 		Assert.True(EngineLoop.RunUntil(() => LobbyManager.instance != null && LobbyManager.instance.getCurrentPage() != null, 30f));
 		Assert.Equal(displayId, PlayerPostman.instance.getDisplayId());
@@ -120,7 +123,7 @@ public class SocialTests : FreshLobbyTest
 		run("tap tab Preference", "wait 2", "tap row 4", "wait 1", "type gift code input gift100");
 		Assert.True(showing("GIFT100"));
 		run("tap button 1", "wait 2");
-		Assert.True(showing("gift_code_gem"));
+		Assert.True(showing("Gems: 10"));
 		run("tap button 1", "wait 2");
 		Assert.Equal("60", gem());
 		run("tap " + ConnectionOK, "wait 1", "tap row 4", "wait 1", "type gift code input GIFT100", "tap button 1", "wait 2");
@@ -139,7 +142,8 @@ public class SocialTests : FreshLobbyTest
 		run("tap music", "tap button 1", "wait 1", "tap row 0", "wait 1");
 		Assert.Equal("http://m.gamer.com.tw/forum/B.php?bsn=25664&nl=1", EtceteraAndroid.webViewUrls[EtceteraAndroid.webViewUrls.Count - 1]);
 		run("tap row 1", "wait 1");
-		Assert.True(showing("dialog_ttl_support"));
+		Assert.True(showing("Support: support@harbor-studio.example"));
+		Assert.True(showing("Made by Harbor Studio."));
 		run("tap button 1", "wait 1");
 		for (int i = 0; i < 10; i++) run("tap hidden button");
 		Assert.True(showing("Harbor Studio"));

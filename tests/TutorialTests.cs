@@ -82,7 +82,7 @@ public class TutorialTests : ServerTest
 		finish("tutorial_1_step_final", "0");
 
 		// J32: the lobby's tutorial menu reports the step; the server's reward reaches the top frame.
-		Assert.True(EngineLoop.RunUntil(() => showing("tutorial_msg_finish"), 10f));
+		Assert.True(EngineLoop.RunUntil(() => showing("Tutorial reward: 500 coins and 5 gems."), 10f));
 		LobbyManager lm = LobbyManager.instance;
 		Assert.Equal("5,500", lm.topFrame.coinLabel.text);
 		Assert.Equal("55", lm.topFrame.gemLabel.text);
