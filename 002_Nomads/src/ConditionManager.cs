@@ -288,8 +288,8 @@ public class ConditionManager : DCScriptBase {
 
 	/// <summary>
 	/// Walks the sorted list and passes each run of equal weight to that run's first condition to
-	/// merge. For weights 100,100,101 the run at indices 0–1 is cut out, merged and re-appended at
-	/// the end, and i is moved by the change in size. The loop goes one step past the end so the
+	/// merge. For weights 100,100,101 the run at indices 0–1 is cut out, merged and re-inserted at
+	/// the same place, and i is moved by the change in size. The loop goes one step past the end so the
 	/// final run is also flushed.
 	/// </summary>
 	private List<Condition> _mergeSameWeight(List<Condition> list) {
@@ -315,7 +315,7 @@ public class ConditionManager : DCScriptBase {
 				
 				subList = subList[0].mergeSameWeight(subList);  //use first one to merge sublist
 				
-		        list.AddRange(subList);
+		        list.InsertRange(lastIndex, subList);
 				
 				i += subList.Count;
 			}
