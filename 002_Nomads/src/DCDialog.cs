@@ -58,6 +58,8 @@ public class DCDialog : DCBase
     public DisplayChessman verticalAvatar;
     public UISprite verticalInnerBackground;
 
+    private Coroutine closeRoutine;
+
     public bool isOpen()
     {
         return NGUITools.GetActive(gameObject);
@@ -69,7 +71,7 @@ public class DCDialog : DCBase
         // coroutine once the tweens have started.
         _clearButtonEvent(mask.GetComponent<UIButton>());
 
-        StartCoroutine(closeDialogAnimation());
+        closeRoutine = StartCoroutine(closeDialogAnimation());
     }
 
 
@@ -139,6 +141,7 @@ public class DCDialog : DCBase
                               string primeBtnText, EventDelegate.Callback primeBtnHandler, 
                               string secondBtnText, EventDelegate.Callback secondBtnHandler,
                               EventDelegate.Callback backgroundHandler = null, bool withAnimation = true, bool hasMask = true) {
+        cancelPendingClose();
         // The root must be active before any label or anchor is set up, and before StartCoroutine
         // in setupButton, which fails on an inactive object.
         NGUITools.SetActiveSelf(gameObject, true);
@@ -189,6 +192,7 @@ public class DCDialog : DCBase
         // The message goes into the scrolling inner panel instead of the description label.
         descriptionLabel.text = null;
         mask.enabled = hasMask;
+        cancelPendingClose();
         NGUITools.SetActiveSelf(gameObject, true);
         NGUITools.SetActiveSelf(folder, true);
         NGUITools.SetActiveSelf(verticalMenuFolder, false);
@@ -224,6 +228,7 @@ public class DCDialog : DCBase
                                  EventDelegate.Callback primeHandler, string primeText,
                                  EventDelegate.Callback secondHandler, string secondText,
                                  EventDelegate.Callback thirdHandler, string thirdText) {
+        cancelPendingClose();
         NGUITools.SetActiveSelf(gameObject, true);
         NGUITools.SetActiveSelf(folder, true);
         NGUITools.SetActiveSelf(verticalMenuFolder, false);
@@ -268,6 +273,7 @@ public class DCDialog : DCBase
                                             string message,
                                             EventDelegate.Callback primeHandler, string primeText,
                                             EventDelegate.Callback secondHandler, string secondText) {
+        cancelPendingClose();
         NGUITools.SetActiveSelf(gameObject, true);
         NGUITools.SetActiveSelf(folder, true);
         NGUITools.SetActiveSelf(verticalMenuFolder, false);
@@ -527,10 +533,34 @@ public class DCDialog : DCBase
         return null;
     }
 
+    private void cancelPendingClose() {
+        if (closeRoutine == null) {
+            return;
+        }
+        StopCoroutine(closeRoutine);
+        closeRoutine = null;
+        var tweenA = mask.GetComponent<TweenAlpha>();
+        if (tweenA != null) {
+            tweenA.enabled = false;
+        }
+        var tweenF = folder.GetComponent<TweenScale>();
+        if (tweenF != null) {
+            tweenF.enabled = false;
+        }
+        var tweenV = verticalMenuFolder.GetComponent<TweenScale>();
+        if (tweenV != null) {
+            tweenV.enabled = false;
+        }
+        mask.alpha = 1;
+        folder.transform.localScale = Vector3.one;
+        verticalMenuFolder.transform.localScale = Vector3.one;
+    }
+
     public void showVerticalMenu(string message, string[] btnTexts, EventDelegate.Callback[] actions, ChessmanData avatarData) {
+        cancelPendingClose();
         NGUITools.SetActiveSelf(gameObject, true);
-        // The regular folder is not switched off here. If it is still active, getCurrentFolder
-        // returns it and the vertical menu is not animated.
+        // The regular folder is switched off here, so getCurrentFolder returns the vertical menu.
+        NGUITools.SetActiveSelf(folder, false);
         NGUITools.SetActiveSelf(verticalMenuFolder, true);
 
         verticalBorder.width = MediumWidth;

@@ -94,6 +94,10 @@ namespace UnityEngine
 			return co;
 		}
 
+		public void StopCoroutine(Coroutine routine) {
+			if (routine != null) Scheduler.Stop(routine);
+		}
+
 		/// <summary>Calls the named method of this script after time seconds of scaled game time.</summary>
 		public void Invoke(string methodName, float time) {
 			Invoker.Add(this, methodName, time, -1f);

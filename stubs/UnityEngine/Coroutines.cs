@@ -92,7 +92,7 @@ namespace UnityEngine
 				if (!w.m_Stopped) Step(w);
 		}
 
-		static void Stop(Coroutine co) {
+		internal static void Stop(Coroutine co) {
 			co.m_Stopped = true;
 			co.m_Host.m_Coroutines.Remove(co);
 		}
