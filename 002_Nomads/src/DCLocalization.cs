@@ -83,7 +83,7 @@ public class DCLocalization : DCBase {
     }
 
     private void Awake() {
-        if (mInstance == null) {
+        if (mInstance == null || mInstance == this) {
             mInstance = this;
             DontDestroyOnLoad(gameObject);
             // The saved preference wins over startingLanguage. If neither loads, the first bundled
