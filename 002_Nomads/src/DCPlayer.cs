@@ -31,8 +31,8 @@ public class DCPlayer : DCBase
     /// </summary>
     private bool _didPlayChessmanInTurn = true;
     /// <summary>
-    /// One flag per leader, indexed like _leader. Only two exist, so a dungeon side given more than
-    /// two leaders would index past the end in activateLeader and the other leader loops.
+    /// One flag per leader, indexed like _leader. Two exist by default; a dungeon side resizes the
+    /// array to its leader count when its leaders are set up.
     /// </summary>
     private bool[] _leaderPlayedInTurn = new bool[2]{true, true};
 
@@ -729,6 +729,7 @@ public class DCPlayer : DCBase
         }
 
         _leader = new List<Chessman>(leaderData.Count);
+        _leaderPlayedInTurn = new bool[leaderData.Count];
 
         for (int i = 0; i < leaderData.Count; i++)
         {
@@ -737,6 +738,7 @@ public class DCPlayer : DCBase
             c.hiddenLayout();
             c.transform.localPosition = Vector3.zero;
             c.transform.localScale = Vector3.one;
+            _leaderPlayedInTurn[i] = true;
             c.resetDepth();
             c.inBattle = true;
             _leader.Add(c);
