@@ -167,24 +167,24 @@ public class DCTutorial : DCBase
     }
 
     /// <summary>
-    /// Rotate adds to the current rotation instead of setting it, so pointing the same sprite again
-    /// adds to the angle it already has. Bottom is the sprite's unrotated direction.
+    /// The rotation is set rather than added, so pointing the same sprite again replaces the angle
+    /// it already had. Bottom is the sprite's unrotated direction.
     /// </summary>
     private void rotateSprite(GameObject o, FaceTo faceTo)
     {
         switch (faceTo)
         {
             case FaceTo.Left:
-                o.transform.Rotate(0, 0, 270);
+                o.transform.localRotation = Quaternion.Euler(0, 0, 270);
                 break;
             case FaceTo.Right:
-                o.transform.Rotate(0, 0, 90);
+                o.transform.localRotation = Quaternion.Euler(0, 0, 90);
                 break;
             case FaceTo.Top:
-                o.transform.Rotate(0, 0, 180);
+                o.transform.localRotation = Quaternion.Euler(0, 0, 180);
                 break;
             default:
-                o.transform.Rotate(0, 0, 0);
+                o.transform.localRotation = Quaternion.Euler(0, 0, 0);
                 break;
         }
     }
