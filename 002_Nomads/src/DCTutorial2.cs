@@ -332,8 +332,8 @@ public class DCTutorial2 : DCTutorial {
 		closeHighLight();
 		hideFingerAndArrow();
 		disableClick();
-		// The next heroIdle comes after the enemy turn finishes; onSecondPhase stays registered
-		// because it returns false and is never turned off.
+		// The next heroIdle comes after the enemy turn finishes; onSecondPhase turns itself off
+		// once it has run.
 		NotificationCenter.DefaultCenter().onNotification("heroIdle", null, this.onSecondPhase);
 		return false;
 	}
@@ -345,6 +345,7 @@ public class DCTutorial2 : DCTutorial {
 		step15Button.callback = finalStep;
 		List<ButtonInfo> step15ButtonList = new List<ButtonInfo> {step15Button};
 		showGuide(gm.uiController.dialogController, l10n.Get("tutorial_2_step_15"), step15ButtonList);
+		NotificationCenter.DefaultCenter().offNotification(this.onSecondPhase);
 		return false;
 	}
 	
