@@ -85,7 +85,9 @@ public class DownloadPostman {
 						Debug.LogError(e.Message);
 
 						_versionData = versionData;
-						DCLocalization.instance.setDownloadDictionary(_versionData.dictionary);
+						if(_versionData != null) {
+							DCLocalization.instance.setDownloadDictionary(_versionData.dictionary);
+						}
 						onSuccess();
 					}
 				}
