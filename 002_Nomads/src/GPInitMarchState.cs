@@ -340,8 +340,10 @@ public class GPInitMarchState : FSMState<GamePlayManager> {
     bd.dungeonData.redrawCount      = redrawCount;
     var heroChessmanIdList  = new List<string>();
     for( int i = 0; i < gm.hero.hand.Count; ++i ) {
-      // Assumes every hand slot is filled after a full redraw; a null slot would throw here.
-      heroChessmanIdList.Add( gm.hero.hand[i].id );
+      // Empty hand slots are skipped; only drawn chessmen are listed.
+      if( gm.hero.hand[i] != null ) {
+        heroChessmanIdList.Add( gm.hero.hand[i].id );
+      }
     }
     for( int i = 0; i < gm.hero.stack.Count; ++i ) {
       heroChessmanIdList.Add( gm.hero.stack[i].id );
