@@ -11,8 +11,8 @@ using System.Collections.Generic;
 public class GoodPositionToCombatWithCapabilityStrategy : GoodPositionToCombatStrategy
 {
     /// <summary>
-    /// Stays null if the "capabilities" parameter is missing, and the filter below reads its
-    /// Length.
+    /// Stays null if the "capabilities" parameter is missing, in which case the filter below is
+    /// skipped.
     /// </summary>
     string[] capabilities;
 
@@ -41,7 +41,7 @@ public class GoodPositionToCombatWithCapabilityStrategy : GoodPositionToCombatSt
         if (enemies == null || enemies.Count == 0) return null;
 
         #region 過濾掉沒有特定能力的棋子
-        for (int i = enemies.Count - 1; i >= 0; i--)
+        for (int i = enemies.Count - 1; capabilities != null && i >= 0; i--)
         {
             List<IAddon> addons = enemies[i].getAllAddons();
             // Addons are matched by class name.
