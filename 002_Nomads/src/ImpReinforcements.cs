@@ -117,9 +117,8 @@ public class ImpReinforcements : ComponentImplement
 		}
 		
 		List<Vector3> emptyPoints = null;
-		// The loop reads summonData.Length without a null check, so init must have parsed
-		// summonData.
-		for(int i = 0, max = this.summonData.Length; i < max; i++)
+		// When init did not parse summonData, the loop runs over zero slots.
+		for(int i = 0, max = (this.summonData == null) ? 0 : this.summonData.Length; i < max; i++)
 		{
 			if(this.summonData[i] == null)
 			{
