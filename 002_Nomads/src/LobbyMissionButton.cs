@@ -84,8 +84,9 @@ public class LobbyMissionButton : LobbyMidButton {
         var lm = DCLocalization.instance;
         mainLabel.text = lm.Get(groupData.groupName, true);
 
-        // Both use methods start a repeating invoke. OnDisable cancels it, so a button reused
-        // while still enabled runs both timers.
+        // Both use methods start a repeating invoke and cancel the other one. OnDisable cancels
+        // whichever is running.
+        CancelInvoke("checkStamina");
         InvokeRepeating("checkGroupEvent", 0f, 1f);
     }
     
@@ -172,6 +173,7 @@ public class LobbyMissionButton : LobbyMidButton {
         rightCommentLabel.text = null;
 
         // The button is re-enabled or masked each second as the player's stamina changes.
+        CancelInvoke("checkGroupEvent");
         InvokeRepeating("checkStamina", 0f, 1f);
     }
     
