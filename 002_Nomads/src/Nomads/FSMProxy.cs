@@ -9,6 +9,7 @@ namespace Nomads
 		
 		private Dictionary<string, FSMState<T>> states;
 		private string currentStateId;
+		private string previousStateId;
 
 		public FSMProxy(T owner)
 		{			
@@ -27,6 +28,7 @@ namespace Nomads
 			{
 				// An unknown id fails the assertion before currentStateId or the machine changes.
 				Assert.Mustbe(states.ContainsKey(stateId), "The stateId MUST BE contained by the FSMProxy when changeState()!");
+				previousStateId = currentStateId;
 				currentStateId = stateId;
 				implement.changeState(states[stateId]);
 			}
@@ -39,6 +41,7 @@ namespace Nomads
 		
 		public void changeStateToNil()
 		{
+			previousStateId = currentStateId;
 			currentStateId = null;
 			implement.changeState(null);
 		}
@@ -46,6 +49,9 @@ namespace Nomads
 		public void revertToPreviousState()
 		{
 			implement.revertToPreviousState ();
+			string revertedId = previousStateId;
+			previousStateId = currentStateId;
+			currentStateId = revertedId;
 		}
 		
 		public void update()
