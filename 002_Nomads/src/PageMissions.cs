@@ -342,29 +342,33 @@ public class PageMissions : LobbyPage {
 		int totalTypes = System.Enum.GetNames(typeof(MissionPostman.MissionType)).Length;
 		// Steps cyclically through the enum, e.g. with 4 types, index 3 goes to 0. This assumes
 		// enum values are 0..n-1.
-		MissionPostman.MissionType nextType = (MissionPostman.MissionType)(((int)current + 1) % totalTypes);
-		
-		PlayerMissionData.MissionGroupData[] groupsData = getGroupData(nextType);
-		
-		// 没有可玩的章节，尝试去下一个
-		if(groupsData == null)
+		MissionPostman.MissionType nextType = current;
+		for(int step = 0; step < totalTypes; step++)
 		{
-			// Recursion ends only when some type has an opened group. Once the current type is
-			// reached again, it is checked like any other type.
-			return getNextMissionType(nextType);
-		}
+			nextType = (MissionPostman.MissionType)(((int)nextType + 1) % totalTypes);
 		
-		// 有可玩的章节，则返回这个新的章节
-		for(int i = 0; i < groupsData.Length; i++)
-		{
-			if(groupsData[i].isOpened())
+			PlayerMissionData.MissionGroupData[] groupsData = getGroupData(nextType);
+		
+			// 没有可玩的章节，尝试去下一个
+			if(groupsData == null)
 			{
-				return nextType;
+				// The search stops after one full cycle. Once the current type is reached again,
+				// it is checked like any other type.
+				continue;
 			}
-		}
 		
-		// 有章节但不可玩，去下一个
-		return getNextMissionType(nextType);
+			// 有可玩的章节，则返回这个新的章节
+			for(int i = 0; i < groupsData.Length; i++)
+			{
+				if(groupsData[i].isOpened())
+				{
+					return nextType;
+				}
+			}
+		
+			// 有章节但不可玩，去下一个
+		}
+		return current;
 	}
 	
 	private PlayerMissionData.MissionGroupData[] getGroupData(MissionPostman.MissionType type)
