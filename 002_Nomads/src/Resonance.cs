@@ -19,7 +19,7 @@ public class Resonance : ChessmanComponent, IOnLeaderSkill
 
         if (_componentData.param != null && _componentData.param.ContainsKey("power"))
         {
-            power = float.Parse(_componentData.param["power"]);
+            power = float.Parse(_componentData.param["power"], System.Globalization.CultureInfo.InvariantCulture);
         }
     }
 
