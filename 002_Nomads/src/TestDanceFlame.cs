@@ -186,8 +186,8 @@ public class TestDanceFlame : GamePlayTestScript
         Chessman c = gm.bf.unitController.getChessman(points[points.Length - 1]);
         cList.Remove(c);
         float hpCount = 0;
-        // The loop stops at Count - 1, so the last unit in the list is left out of the HP total.
-        for (int i = 0; i < cList.Count - 1; i++)
+        // The loop adds up the HP of every unit left in the list.
+        for (int i = 0; i < cList.Count; i++)
         {
             hpCount += cList[i].hp;
         }
