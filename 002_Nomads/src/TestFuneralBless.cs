@@ -133,7 +133,7 @@ public class TestFuneralBless : GamePlayTestScript {
 	}
 
 	/// <summary>
-	/// The FuneralBless unit itself has 4 hp and is the fireball target, so the heal must not fire
+	/// The FuneralBless unit itself has 2 hp and is the fireball target, so the heal must not fire
 	/// for its own death.
 	/// </summary>
 	IEnumerator testWhenSelfDead() {
@@ -145,7 +145,7 @@ public class TestFuneralBless : GamePlayTestScript {
 		float amount = 2.0f;
 		DungeonChessmanStartData[] startData = new DungeonChessmanStartData[count];
 		startData[0] = new DungeonChessmanStartData("0", points[0], DCPlayer.Camp.Hero);
-		startData[0].customize = funeralBlessChessmanData(0, 4, 4, amount).toJson();
+		startData[0].customize = funeralBlessChessmanData(0, 2, 4, amount).toJson();
 		startData[1] = new DungeonChessmanStartData("0", points[1], DCPlayer.Camp.Hero);
 		startData[1].customize = defaultData(0, 1, 4).toJson();
 		resetBattlefield(startData);
@@ -157,8 +157,7 @@ public class TestFuneralBless : GamePlayTestScript {
 		Chessman c = gm.bf.unitController.getChessman(points[1]);
 		float oldHp = c.hp;
 
-		// Fireball power 2 against 4 hp; the expectation of no heal holds whether this hit kills
-		// or not.
+		// Fireball power 2 against 2 hp, so this hit kills the FuneralBless unit.
 		yield return useLeaderSkillOn(0, points[0], 1);
 		test(c.hp, oldHp, "Chessman shouldn't be healed when funeral bless dead");
 	}
