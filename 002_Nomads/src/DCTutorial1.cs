@@ -221,8 +221,7 @@ public class DCTutorial1 : DCTutorial
         hideFingerAndArrow();
         disableClick();
         // The second phase starts on the next time the hero goes idle, which comes after the
-        // opponent's turn. This subscription is not removed, so any later "heroIdle" shows the
-        // step again.
+        // opponent's turn. onSecondPhase turns itself off once it has run.
         NotificationCenter.DefaultCenter().onNotification("heroIdle", null, onSecondPhase);
         return false;
     }
@@ -234,6 +233,7 @@ public class DCTutorial1 : DCTutorial
         okButton.callback = finalStep;
         List<ButtonInfo> buttonInfoList = new List<ButtonInfo>() { okButton };
         showGuide(gm.uiController.dialogController, l10n.Get("tutorial_1_step_14"), buttonInfoList);
+        NotificationCenter.DefaultCenter().offNotification(onSecondPhase);
         return false;
     }
 
