@@ -131,6 +131,15 @@ public class BattleTests : ServerTest
 		Assert.Equal(gm.hero.hand.ConvertAll(c => c.id), new List<string>(data.heroChessmanList).GetRange(0, gm.hero.hand.Count));
 	}
 
+	[Fact]
+	public void redrawWithTooFewPiecesToFillTheHandSavesThePiecesDrawn() {
+		saveMission(d => d.heroChessmanList = new List<string>(d.heroChessmanList).GetRange(0, 2).ToArray());
+		load("game play");
+		tapLabel("bf_btn_redraw");
+		Assert.True(EngineLoop.RunUntil(() => labelReading("bf_redraw_finished_desc") != null, 10f));
+		Assert.Equal(2, saved().dungeonData.heroChessmanList.Length);
+	}
+
 	// A piece played by sacrificing one allied unit (the server's pieces have no such action).
 	const string Sacrificer = "{\"id\":\"12\",\"components\":[{\"type\":\"ChessmanAction\",\"name\":\"SacrificeAndMoveToBattlefield\",\"param\":{\"amount\":\"1\"}}]}";
 

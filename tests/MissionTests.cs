@@ -206,3 +206,15 @@ public class MissionCheckTests : MissionTest
 		Assert.Equal("sub missions", pageName());
 	}
 }
+
+/// <summary>J9: no mission type has an opened group, so there is no next type to switch to.</summary>
+public class ClosedMissionTests : MissionTest
+{
+	public ClosedMissionTests() : base(seed => seed["missions"]["mission"][0]["limitedTime"] = true) { }
+
+	[Fact]
+	public void theMissionsPageOpensWithoutTheSwitchButton() {
+		LobbyManager lm = enterMissions();
+		Assert.False(((PageMissions)lm.getPage("missions")).nextMissionButton.gameObject.activeSelf);
+	}
+}
