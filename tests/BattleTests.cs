@@ -3,7 +3,7 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 
-/// <summary>J11, J14: a battle in the "game play" scene, played with taps as the player does.</summary>
+/// <summary>A battle in the "game play" scene, played with taps as the player does.</summary>
 public class BattleTests : ServerTest
 {
 	/// <summary>Taps the button whose label reads that text (labels show their keys).</summary>

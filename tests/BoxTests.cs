@@ -2,7 +2,7 @@ using System;
 using UnityEngine;
 using Xunit;
 
-/// <summary>J15-J20, J22: teams, the team editor, the box, selling, smelting and a piece's details, with the player's taps.</summary>
+/// <summary>Teams, the team editor, the box, selling, smelting and a piece's details, with the player's taps.</summary>
 public class BoxTests : LobbyTest
 {
 	// The welcome message read already, so the news leads straight to the missions.

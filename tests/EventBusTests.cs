@@ -3,7 +3,7 @@ using Nomads;
 using Xunit;
 using Assert = Xunit.Assert;
 
-/// <summary>J45: the notification centre and the state machines every scene's flow runs on.</summary>
+/// <summary>The notification centre and the state machines every scene's flow runs on.</summary>
 public class EventBusTests
 {
 	sealed class Recorder : FSMState<List<string>>

@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-/// <summary>J21: the poke board and its bonus board.</summary>
+/// <summary>The poke board and its bonus board.</summary>
 public class PokeTests : FreshLobbyTest
 {
 	public PokeTests() : base(seed => {
@@ -35,7 +35,7 @@ public class PokeTests : FreshLobbyTest
 	}
 }
 
-/// <summary>J26: spending gems.</summary>
+/// <summary>Spending gems.</summary>
 public class GemTests : FreshLobbyTest
 {
 	public GemTests() : base(seed => {
@@ -67,7 +67,7 @@ public class GemTests : FreshLobbyTest
 	}
 }
 
-/// <summary>J27: buying gems from the Google store stand-in.</summary>
+/// <summary>Buying gems from the Google store stand-in.</summary>
 public class StoreTests : FreshLobbyTest
 {
 	public StoreTests() : base(seed => {

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
-/// <summary>J43: the JSON data model that saves, server replies and dungeon data go through.</summary>
+/// <summary>The JSON data model that saves, server replies and dungeon data go through.</summary>
 public class JsonDataTests : EngineTest
 {
 	[Fact]

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
-/// <summary>J5, J7, J8: a later start signs in with the stored key and enters the lobby: the top frame, the news, the tabs.</summary>
+/// <summary>A later start signs in with the stored key and enters the lobby: the top frame, the news, the tabs.</summary>
 public class LobbyTests : LobbyTest
 {
 	public LobbyTests() : base(seed => {

@@ -2,7 +2,7 @@ using Newtonsoft.Json.Linq;
 using Xunit;
 
 /// <summary>
-/// J32, J35-J37: the lessons that run inside the lobby, each opened from the tutorial menu with
+/// The lessons that run inside the lobby, each opened from the tutorial menu with
 /// the steps before it done, followed by taps as the guide asks, back to the menu.
 /// </summary>
 public abstract class LobbyTutorialTest : LobbyTest

@@ -2,7 +2,7 @@ using System.IO;
 using UnityEngine;
 using Xunit;
 
-/// <summary>J40: the encrypted local save behind the saved battle and the downloaded data.</summary>
+/// <summary>The encrypted local save behind the saved battle and the downloaded data.</summary>
 public class LocalSaveTests : EngineTest
 {
 	[Fact]

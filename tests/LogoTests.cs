@@ -3,7 +3,7 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 
-/// <summary>J1, J3, J5: the logo scene, a new account through its dialogs, sign-in and the data sync.</summary>
+/// <summary>The logo scene, a new account through its dialogs, sign-in and the data sync.</summary>
 public class LogoTests : ServerTest
 {
 	/// <summary>The first active object of that name, as the player's tap finds it.</summary>
@@ -43,7 +43,7 @@ public class LogoTests : ServerTest
 		Assert.NotNull(DCIo.instance.readPersistentString("d_3"));
 	}
 
-	/// <summary>J5 and J6: a later start signs in with the stored key (no account dialog) and goes back to the unfinished first tutorial; the reset button wipes the account.</summary>
+	/// <summary>A later start signs in with the stored key (no account dialog) and goes back to the unfinished first tutorial; the reset button wipes the account.</summary>
 	[Fact]
 	public void laterStartSignsInWithTheStoredKeyAndResetWipesIt() {
 		signIn();

@@ -29,7 +29,7 @@ public abstract class MissionTest : LobbyTest
 }
 
 /// <summary>
-/// J10, J12, J13: a mission picked on the missions pages with the seed's stranger as companion,
+/// A mission picked on the missions pages with the seed's stranger as companion,
 /// its battle, the verified result and the friend request. The player has passed the group's first
 /// mission, is ten exp short of rank 2 and has a second team led by hero_1; the second mission drops
 /// its chest on the first turn and its dungeon's camp falls at the first combat.
@@ -164,7 +164,7 @@ public class MissionTests : MissionTest
 	}
 }
 
-/// <summary>J9: the checks before a mission: the rank limit, the next mission type, too little stamina.</summary>
+/// <summary>The checks before a mission: the rank limit, the next mission type, too little stamina.</summary>
 public class MissionCheckTests : MissionTest
 {
 	public MissionCheckTests() : base(seed => {
@@ -207,7 +207,7 @@ public class MissionCheckTests : MissionTest
 	}
 }
 
-/// <summary>J9: no mission type has an opened group, so there is no next type to switch to.</summary>
+/// <summary>No mission type has an opened group, so there is no next type to switch to.</summary>
 public class ClosedMissionTests : MissionTest
 {
 	public ClosedMissionTests() : base(seed => seed["missions"]["mission"][0]["limitedTime"] = true) { }

@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-/// <summary>J43: ResourceLoader.getChessmanData, the one way the game turns an id into a piece.</summary>
+/// <summary>ResourceLoader.getChessmanData, the one way the game turns an id into a piece.</summary>
 public class ResourceLoaderTests : ServerTest
 {
 	[Fact]

@@ -33,7 +33,7 @@ public abstract class FreshLobbyTest : LobbyTest
 	}
 }
 
-/// <summary>J23-J25, J28-J31 and J4: friends, the inbox, and the system page's rows.</summary>
+/// <summary>Friends, the inbox, and the system page's rows.</summary>
 public class SocialTests : FreshLobbyTest
 {
 	public SocialTests() : base(seed => seed["settings"]["communityEnabled"] = true) { }
@@ -93,7 +93,7 @@ public class SocialTests : FreshLobbyTest
 		Assert.Equal("Bob", lm.topFrame.playerNameLabel.text);
 	}
 
-	/// <summary>J29 then J4: the code comes as a message; a new data folder (another device) takes the account with it.</summary>
+	/// <summary>The code comes as a message; a new data folder (another device) takes the account with it.</summary>
 	[Fact]
 	public void aTransferCodeFromTheInboxMovesTheAccountToAnotherDevice() {
 		enter();

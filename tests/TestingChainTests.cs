@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
-/// <summary>J38: the game's own scripted checks (TestingChain) run in the "testing" scene.</summary>
+/// <summary>The game's own scripted checks (TestingChain) run in the "testing" scene.</summary>
 public class TestingChainTests : ServerTest
 {
 	[Fact]

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
-/// <summary>J33, J34: the two scripted battles, followed by taps as the guide asks, back to the lobby.</summary>
+/// <summary>The two scripted battles, followed by taps as the guide asks, back to the lobby.</summary>
 public class TutorialTests : ServerTest
 {
 	GamePlayManager gm;
@@ -81,7 +81,7 @@ public class TutorialTests : ServerTest
 		Assert.Equal(2, gm.currentTurnNumber);
 		finish("tutorial_1_step_final", "0");
 
-		// J32: the lobby's tutorial menu reports the step; the server's reward reaches the top frame.
+		// The lobby's tutorial menu reports the step; the server's reward reaches the top frame.
 		Assert.True(EngineLoop.RunUntil(() => showing("Tutorial reward: 500 coins and 5 gems."), 10f));
 		LobbyManager lm = LobbyManager.instance;
 		Assert.Equal("5,500", lm.topFrame.coinLabel.text);

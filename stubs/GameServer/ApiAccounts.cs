@@ -1,6 +1,6 @@
 // Part of the game-server stand-in: server settings, accounts and sign-in (checkServerConfig,
 // requestToken, createAccount, requestTransfer, requestSendTransferCode), the player's data and
-// name. The pass the client sends (Authentication.getPass) is not checked: protocol.md leaves it
+// name. The pass the client sends (Authentication.getPass) is not checked: the protocol leaves it
 // to the server, and the client relies on nothing about it.
 using System;
 using System.Collections.Generic;
