@@ -43,8 +43,8 @@ public class ChessPostman {
 		if(encryptedJson == null) {
 			version = -1;
 		} else {
-			var localJson = decrypt(encryptedJson);
 			try {
+				var localJson = decrypt(encryptedJson);
 				versionData = JsonData<ChessmanVersionData>.convertFromJson(localJson);
 				version = versionData.version;
 			} catch(Exception e) {

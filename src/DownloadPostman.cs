@@ -44,8 +44,8 @@ public class DownloadPostman {
 		if(encrypted == null) {
 			version = -1;
 		} else {
-			var localJson = decrypt(encrypted);
 			try {
+				var localJson = decrypt(encrypted);
 				versionData = JsonData<StringVersionData>.convertFromJson(localJson);
 				version = versionData.version;
 			} catch(Exception e) {
@@ -103,8 +103,8 @@ public class DownloadPostman {
 		if(encrypted == null) {
 			version = -1;
 		} else {
-			var localJson = decrypt(encrypted);
 			try {
+				var localJson = decrypt(encrypted);
 				clientData = JsonData<SmeltVersionData>.convertFromJson(localJson);
 				version = clientData.version;
 			} catch(Exception e) {

@@ -69,4 +69,19 @@ public class LogoTests : ServerTest
 		tap("screen");
 		Assert.NotNull(named("read EULA"));
 	}
+
+	/// <summary>Local copies of the downloads that no longer decode are asked for again at sign-in.</summary>
+	[Fact]
+	public void signInReplacesCorruptLocalDownloads() {
+		signIn();
+		foreach (string key in new[] { "d_3", "d_4", "d_5" })
+			DCIo.instance.writePersistentString(key, "not base64");
+		SceneTable.Register(new List<string>());
+		Scenes.Load("logo");
+		waitForStartPrompt();
+		tap("screen");
+		Assert.True(EngineLoop.RunUntil(() => Object.FindObjectOfType<DCTutorial1>() != null, 30f));
+		foreach (string key in new[] { "d_3", "d_4", "d_5" })
+			Assert.NotEqual("not base64", DCIo.instance.readPersistentString(key));
+	}
 }
