@@ -65,12 +65,11 @@ public class CastleController : DCBase {
     /// 添加Castle到_castleDictionary
     /// </summary>
     public bool tryAddCastle(GamePlayCastle castle, Vector3 point) {
-        // When the cell already has a castle, the old one is destroyed and the passed castle is
-        // not stored.
+        // When the cell already has a castle, the old one is destroyed and the passed castle
+        // takes its place.
         if (_castleDictionary.ContainsKey (point) && _castleDictionary [point] != null) {
             // previous castle will get destroyed
             UnityEngine.Object.Destroy (_castleDictionary [point].gameObject);
-            return true;
         }
 
         _castleDictionary [point] = castle;
