@@ -62,11 +62,11 @@ public class PassedMissionData : JsonData<PassedMissionData>
 			// 記錄之
 			missions.Add(missionId);
 			groups[groupId].passedMissions = missions.ToArray();
+		}
 			
-			if (isCleared)
-			{
-				groups[groupId].passed = true;
-			}
+		if (isCleared)
+		{
+			groups[groupId].passed = true;
 		}
 	}
 	
