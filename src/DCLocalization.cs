@@ -173,8 +173,8 @@ public class DCLocalization : DCBase {
     
     public string Get(string key, bool fromDownload) {
         // Once a download dictionary is present, a key missing from it returns the key and does
-        // not fall back to the bundled table.
-        if (downloadDictionary != null && fromDownload) {
+        // not fall back to the bundled table; until then the bundled table answers.
+        if (downloadDictionary != null && downloadDictionary.Count > 0 && fromDownload) {
             string val;
             if (downloadDictionary.TryGetValue(key + " Mobile", out val)) {
                 return val;
