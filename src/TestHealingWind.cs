@@ -86,8 +86,8 @@ public class TestHealingWind : GamePlayTestScript
 	}
 
 	/// <summary>
-	/// Enemy units start at full HP; if the effect wrongly hit them, the HP cap would hide it, so
-	/// this case relies on camp filtering.
+	/// Enemy units start at 2 of 4 HP, leaving room for a heal, so an unchanged HP shows they were
+	/// skipped and not capped.
 	/// </summary>
 	IEnumerator testWithEnemiesAround() {
 		Vector3[] points = new Vector3[]{
@@ -98,9 +98,9 @@ public class TestHealingWind : GamePlayTestScript
 		float amount = 1;
 		DungeonChessmanStartData[] startData = new DungeonChessmanStartData[2];
 		startData[0] = new DungeonChessmanStartData("0", points[0], DCPlayer.Camp.Dungeon);
-		startData[0].customize = defaultData(2, 4, 4).toJson();
+		startData[0].customize = defaultData(2, 2, 4).toJson();
 		startData[1] = new DungeonChessmanStartData("0", points[1], DCPlayer.Camp.Dungeon);
-		startData[1].customize = defaultData(2, 4, 4).toJson();
+		startData[1].customize = defaultData(2, 2, 4).toJson();
 		resetBattlefield(startData);
 
 		var cards = new System.Collections.Generic.List<ChessmanData>();
