@@ -74,7 +74,7 @@ public class SPSupply : ChessmanComponent, IDidEnterBattlefield {
 		GameObject fx = gm.resourcePool.getNextObject("circular light");
 		fx.placeIn(gm.bf.effectFolder, _chessman.transform.localPosition);
 		yield return new WaitForSeconds(0.75f);
-		// Only the PlayerA camp gains SP; other camps still play the animation.
+		// Only the Hero camp gains SP; other camps still play the animation.
 		if (_chessman.camp==DCPlayer.Camp.Hero && gm.hero.leader!=null && gm.hero.leader.Count>0){
 			int r = Random.Range(0, gm.hero.leader.Count);
 			Chessman target = gm.hero.leader[r];

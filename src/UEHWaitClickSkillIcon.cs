@@ -8,7 +8,7 @@ public class UEHWaitClickSkillIcon : UEHSkillDialogIcon
     {
         base.onClick(o);
 
-        // Only a tactical skill posts the event; other skill types do only the base click.
+        // Only an active (Proactive) skill posts the event; other skill types do only the base click.
         if (_skillType == SkillIcon.SkillType.Proactive)
         {
             NotificationCenter.DefaultCenter().postNotification(postEventName);
